@@ -1,0 +1,15 @@
+namespace Eldadex
+{
+    /// <summary>
+    /// Per-platform local file used to keep the signed-in user between launches.
+    /// </summary>
+    public interface IFileService
+    {
+        void CreateFile(string id, string fullName, string address);
+        string ReadFiles();
+        void deleteFile();
+        void exitApp();
+        bool checkExists();
+      
+    }
+}

@@ -1,0 +1,162 @@
+using Firebase.Database;
+using Firebase.Database.Query;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Eldadex
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class homePage : ContentPage
+	{
+        Model.Users ty;
+        string kk = "";
+		public homePage ()
+		{
+			InitializeComponent();
+		}
+        protected async override void OnAppearing()
+        {
+            base.OnAppearing();
+            pbar1.IsRunning = true;
+            pbar1.IsVisible = true;
+           var res = await getVendor();
+            ty= res[0];
+            kk = res[0].future1;
+            App.name = res[0].fullname;
+            img1.Source = res[0].profileUrl;
+            txt1.Text = res[0].fullname;
+            pbar1.IsRunning = false;
+            pbar1.IsVisible = false;
+        }
+
+        
+
+        public async Task<List<Model.Users>> getVendor()
+        {
+            return (await new FirebaseClient("https://app-data.example/").Child("Users").OnceAsync<Model.Users>()).Select(item => new Model.Users
+            {
+
+                job = item.Object.job,                
+                age=item.Object.age,                
+                contact1=item.Object.contact1,                
+                contact2=item.Object.contact2,
+                city=item.Object.city,
+                country=item.Object.country,
+                dateOfCreation=item.Object.dateOfCreation,
+                dob=item.Object.dob,
+                fullname=item.Object.fullname,
+                id=item.Object.id,
+                gender=item.Object.gender,
+                height=item.Object.height,
+                mailid=item.Object.mailid,
+                maritalStatus=item.Object.maritalStatus,
+                future1=item.Object.future1,             
+                future2=item.Object.future2,
+                isActivated=item.Object.isActivated,
+                physicalStatus=item.Object.physicalStatus,
+                qualification=item.Object.qualification,
+                salary=item.Object.salary,
+                state=item.Object.state,
+                pincode=item.Object.pincode,                
+                weight=item.Object.weight,
+                password=item.Object.password,
+                profileUrl=item.Object.profileUrl,
+                aboutMypartner=item.Object.aboutMypartner,
+                aboutmyself=item.Object.aboutmyself,
+                bornOrReverted=item.Object.bornOrReverted,
+                mathFollowed=item.Object.mathFollowed,
+                createdby=item.Object.createdby,
+                language=item.Object.language,
+                relegiousInterest=item.Object.relegiousInterest
+
+
+            }).Where(i => i.id == App.id).ToList();
+        }
+
+        private async void pri_clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushModalAsync(new privacy());
+        }
+        async void con_clicked(System.Object sender, System.EventArgs e)
+        {
+            await Navigation.PushModalAsync(new contact(ty.fullname,ty.contact1,ty.mailid));
+        }
+
+        async void pro_clicked(System.Object sender, System.EventArgs e)
+        {
+            await Navigation.PushModalAsync(new settings(ty));
+        }
+
+        async void view_clicked(System.Object sender, System.EventArgs e)
+        {
+            if (string.IsNullOrEmpty(kk))
+            {
+                await DisplayAlert("Alert", "User has not uploaded biodata", "Ok");
+            }
+            else if (kk.Contains(".png")||kk.Contains(".jpg")||kk.Contains("jpeg"))
+            {
+                await Navigation.PushModalAsync(new view(kk));
+            }
+            else
+            {
+                Device.OpenUri(new System.Uri(kk));
+            }
+        }
+
+        async void up_clicked(System.Object sender, System.EventArgs e)
+        {
+            await Navigation.PushModalAsync(new upload());
+        }
+
+        async void inc_clicked(System.Object sender, System.EventArgs e)
+        {
+            await Navigation.PushModalAsync(new incRequests());
+        }
+
+        async void int_clicked(System.Object sender, System.EventArgs e)
+        {
+            await Navigation.PushModalAsync(new interested(ty));
+        }
+
+        async void sh_Clicked(System.Object sender, System.EventArgs e)
+        {
+            await Navigation.PushModalAsync(new shortlisted(ty));
+        }
+
+        async void match_Clicked(System.Object sender, System.EventArgs e)
+        {
+            await Navigation.PushModalAsync(new profiles(ty));
+        }
+
+        async void ImageButton_Clicked(System.Object sender, System.EventArgs e)
+        {
+            DependencyService.Get<Eldadex.IFileService>().deleteFile();
+            await DisplayAlert("Alert", "You have been logged out", "Ok");
+            DependencyService.Get<Eldadex.IFileService>().exitApp();
+        }
+
+        async void kia_clicked(System.Object sender, System.EventArgs e)
+        {
+            await Navigation.PushModalAsync(new kiam());
+        }
+
+        async void manual_Clicked(System.Object sender, System.EventArgs e)
+        {  
+           await Navigation.PushModalAsync(new man());
+        }
+
+        async void maker_clicked(System.Object sender, System.EventArgs e)
+        {
+            await Navigation.PushModalAsync(new maker());
+        }
+
+        void share_clicked(System.Object sender, System.EventArgs e)
+        {
+            Xamarin.Forms.DependencyService.Get<IShare> ().Show ("Eldadex", "Hi,looking for perfect partner for your life,Here is one awesome app which makes your life very easy with advance search,speech search,nice interface,Biodata maker etc.like awesome features.So download now https://play.google.com/store/apps/details?id=com.example.app and find the best", "");
+        }
+    }
+}

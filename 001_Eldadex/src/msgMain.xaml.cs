@@ -1,0 +1,403 @@
+using Firebase.Database;
+using Firebase.Database.Query;
+using Firebase.Storage;
+using Eldadex.Model;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Xamarin.Forms.PancakeView;
+using Plugin;
+using Plugin.Connectivity;
+using Plugin.FilePicker;
+using Plugin.FilePicker.Abstractions;
+using Newtonsoft.Json;
+
+
+namespace Eldadex
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class msgMain : ContentPage
+    {
+        public msgMain (string phone,string vendorNumber,string vendorName,string prUrl,string ctName,string ctUrl,string points,string category,string coun)
+		{
+			InitializeComponent ();
+            custPhone = phone;
+            vendPhone = vendorNumber;
+            img1.Source = ctUrl;
+            lb1.Text = ctName;
+            con = coun;
+            custUrl = ctUrl;
+            custName = ctName;
+            cat = category;
+            po = points;
+            vendName = vendorName;           
+        }
+
+        string custPhone = "";
+        string vendPhone = "";
+        string custName = "";
+        string custUrl = "";
+        string cat = "";
+        string po = "";
+        string con = "";
+        string vendName = "";
+        string imgurl = "";
+        string filename = "";
+        string fileURl = "";
+        bool pollMessages = false;
+
+        public async Task<List<EldadexMessages>> GetOrders()
+        {
+            var firebase = new FirebaseClient("https://chat-db.example/");
+            var offers = (await firebase.Child("EldadexMessages").OnceAsync<EldadexMessages>()).Select(item => new EldadexMessages
+            {
+                senderNumber = item.Object.senderNumber,
+                message = item.Object.message,
+                receiverNumber = item.Object.receiverNumber,
+                date = item.Object.date,
+                senderName = item.Object.senderName,
+                senderUrl = custUrl,
+                isAvailable = item.Object.isAvailable,
+                country = item.Object.country,
+                points = item.Object.points,
+                category = item.Object.category,
+                ch =item.Object.ch
+            }).Where(item => (item.senderNumber == vendPhone && item.receiverNumber == custPhone) || (item.senderNumber == custPhone && item.receiverNumber == vendPhone)).ToList();
+            return offers;
+        }
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            if (CrossConnectivity.Current.IsConnected)
+            {
+                try
+                {
+                    var ii = await GetOrders();
+                    var unchecked_ = ii.Where(i => !string.IsNullOrEmpty(i.ch));
+                    var firebase = new FirebaseClient("https://chat-db.example/");
+                    foreach (var i in unchecked_)
+                    {
+                        var r = (await firebase.Child("EldadexMessages").OnceAsync<EldadexMessages>()).Where(a => a.Object.date == i.date).FirstOrDefault();
+                        await firebase.Child("EldadexMessages").Child(r.Key).PutAsync(new EldadexMessages() {date = r.Object.date,category = r.Object.category,ch="",country = r.Object.country,isAvailable = r.Object.isAvailable,message = r.Object.message,receiverNumber = r.Object.receiverNumber,senderName = r.Object.senderName,senderNumber = r.Object.senderNumber,senderUrl = r.Object.senderUrl,points = r.Object.points,receiverName =r.Object.receiverName });
+                    }
+                    foreach (var bm in ii)
+                    {
+                        if(bm.senderNumber == vendPhone)
+                        {
+                            if(bm.message.Contains("chat-files.example"))
+                            {
+                                var img = new Image
+                                {
+                                    StyleId = bm.message,
+                                    Aspect = Aspect.Fill,
+                                    HorizontalOptions = LayoutOptions.End,
+                                    HeightRequest = 120,
+                                    WidthRequest = 120,
+                                    Source = bm.message,
+                                    Margin = new Thickness(5, 5, 5, 5),
+                                };
+                                var tapGestureRecognizer = new TapGestureRecognizer();
+                                tapGestureRecognizer.Tapped += TapGestureRecognizer3_Tapped;
+                                img.GestureRecognizers.Add(tapGestureRecognizer);
+                                st1.Children.Add(img);
+                            }
+                            else
+                            { 
+                                var st = new StackLayout
+                                {
+                                    HorizontalOptions = LayoutOptions.End,
+                                    BackgroundColor = Color.LightGray,
+                                    Margin = new Thickness(5),
+                                };
+                                var lb = new Label
+                                {
+                                    Text = bm.message,
+                                    TextColor = Color.Black,
+                                    Margin = new Thickness(5, 5, 5, 5),
+                                };
+                                st.Children.Add(lb);
+                                st1.Children.Add(st);
+                            }
+                        }
+                        if (bm.senderNumber == custPhone)
+                        {
+                            if (bm.message.Contains("chat-files.example"))
+                            {
+                                var img = new Image
+                                {
+                                    HorizontalOptions = LayoutOptions.Start,
+                                    StyleId = bm.message,
+                                    Aspect = Aspect.Fill,
+                                    HeightRequest = 120,
+                                    WidthRequest = 120,
+                                    Source = bm.message,
+                                    Margin = new Thickness(5, 5, 5, 5),
+                                };
+                                var tapGestureRecognizer = new TapGestureRecognizer();
+                                tapGestureRecognizer.Tapped += TapGestureRecognizer3_Tapped;
+                                img.GestureRecognizers.Add(tapGestureRecognizer);
+                                st1.Children.Add(img);
+                            }
+                            else
+                            {
+                                var st = new StackLayout
+                                {
+                                    HorizontalOptions = LayoutOptions.Start,
+                                    BackgroundColor = Color.LightGray,
+                                    Margin = new Thickness(5),
+                                };
+                                var lb = new Label
+                                {
+                                    Text = bm.message,
+                                    TextColor = Color.Black,
+                                    Margin = new Thickness(5, 5, 5, 5),
+                                };
+                                st.Children.Add(lb);
+                                st1.Children.Add(st);
+                            }
+                        }
+                    }
+                    sc1.ScrollToAsync(st1, ScrollToPosition.End, true);
+                    pollMessages = true;
+                    Xamarin.Forms.Device.StartTimer(TimeSpan.FromSeconds(3), () =>
+                    {
+                        Device.BeginInvokeOnMainThread(async () =>
+                        {
+                            var ix = await GetOrders();
+                            var diff = ix.Where((x) => !ii.Any((y) => y.message == x.message));
+                            foreach (var bm in diff)
+                            {
+                                if (bm.senderNumber != vendPhone)
+                                {
+                                    if (bm.message.Contains("chat-files.example"))
+                                    {
+                                        var st = new StackLayout
+                                        {
+                                            BackgroundColor = Color.LightGray,
+                                            Margin = new Thickness(5),
+                                        };
+                                        var img = new Image
+                                        {
+                                            HorizontalOptions = LayoutOptions.Start,
+                                            StyleId = bm.message,
+                                            Aspect = Aspect.Fill,
+                                            HeightRequest = 120,
+                                            WidthRequest = 120,
+                                            Source = bm.message,
+                                            Margin = new Thickness(5, 5, 5, 5),
+                                        };
+                                        var tapGestureRecognizer = new TapGestureRecognizer();
+                                        tapGestureRecognizer.Tapped += TapGestureRecognizer3_Tapped;
+                                        img.GestureRecognizers.Add(tapGestureRecognizer);
+                                        st1.Children.Add(img);
+                                    }
+                                    else
+                                    {
+                                        var st = new StackLayout
+                                        {
+                                            HorizontalOptions = LayoutOptions.Start,
+                                            BackgroundColor = Color.LightGray,
+                                            Margin = new Thickness(5),
+                                        };
+                                        var lb = new Label
+                                        {
+                                            Text = bm.message,
+                                            TextColor = Color.Black,
+                                            Margin = new Thickness(5, 5, 5, 5),
+                                        };
+                                        st.Children.Add(lb);
+                                        st1.Children.Add(st);
+                                        
+                                    }
+                                }
+                            }
+                            ii = ix;
+                        });
+                        return pollMessages;
+                    });
+                }
+                catch(Exception ewq)
+                {
+                    var w = ewq;
+                    await DisplayAlert("Alert", "Error Occured", "Ok");
+                    return;
+                }
+            }
+            else
+            {
+                await DisplayAlert("Alert", "No internet Connectivity", "Ok");
+            }
+        }
+
+        private async void TapGestureRecognizer3_Tapped(object sender, EventArgs e)
+        {
+            var img = sender as Image;
+            fileURl = img.StyleId;
+            img1e.Source = img.StyleId;
+            mainImage.IsVisible = true;
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            pollMessages = false;
+        }
+
+        async void OnTapGestureRecognizerTapped1d(System.Object sender, System.EventArgs e)
+        {
+            await Navigation.PopModalAsync();
+        }
+
+        async void OnTapGestureRecognizerTapped1(System.Object sender, System.EventArgs e)
+        {
+            if (CrossConnectivity.Current.IsConnected)
+            {
+                try
+                {
+                    if (sendText.Text!="" && sendText.Text != null)
+                    {
+                        var st2 = new StackLayout
+                        {
+                            HorizontalOptions = LayoutOptions.End,
+                            BackgroundColor = Color.LightGray,
+                            Margin = new Thickness(5),
+                        };
+
+                        var labl = new Label
+                        {
+                            Text = sendText.Text,
+                            TextColor = Color.Black,
+                            Margin = new Thickness(5, 5, 5, 5),
+                        };
+
+                        st2.Children.Add(labl);
+
+                        st1.Children.Add(st2);
+                        var tr = sendText.Text;
+                        sendText.Text = "";
+
+                        var firebase = new FirebaseClient("https://chat-db.example/");
+
+                        var person = firebase.Child("EldadexMessages");
+
+                        var resultPerson = JsonConvert.SerializeObject(new EldadexMessages() { date = DateTime.Now.ToString(), message = tr, senderNumber = vendPhone, receiverNumber = custPhone, receiverName = custName, senderName = vendName, senderUrl = custUrl, category = cat, points = po, isAvailable = "", country = con, ch = "check" });
+
+                        await person.PostAsync(resultPerson);
+
+                        sc1.ScrollToAsync(st1, ScrollToPosition.End, true);
+                    }
+                    
+                }
+                catch (Exception esd)
+                {
+                    var w = esd;
+                    await DisplayAlert("Alert", "Error Occured", "Ok");
+                    return;
+                }
+            }
+            else
+            {
+                await DisplayAlert("Alert", "No internet Connectivity", "Ok");
+            }
+        }
+        void OnTapGestureRecognizerTapped12(System.Object sender, System.EventArgs e)
+        {
+            
+
+        }
+
+        private async void attTapped(object sender,EventArgs e)
+        {
+            
+            if (CrossConnectivity.Current.IsConnected)
+            {
+                try
+                {
+                    Device.BeginInvokeOnMainThread(() => {
+                        pbar1.IsVisible = true;
+                        pbar1.IsRunning = true;
+                    });
+                    var fileData = await CrossFilePicker.Current.PickFile();
+                    if (fileData == null)
+                    {
+                        Device.BeginInvokeOnMainThread(() => {
+                            pbar1.IsVisible = false;
+                            pbar1.IsRunning = false;
+                        });
+                        return; 
+                    }
+                    var dg = await StoreImages(fileData.GetStream(), fileData.FileName);
+                    filename = fileData.FileName;
+                    var img = new Image
+                    {
+                        HorizontalOptions = LayoutOptions.End,
+                        StyleId = dg,
+                        Aspect = Aspect.Fill,
+                        HeightRequest = 120,
+                        WidthRequest = 120,
+                        Source = dg,
+                        Margin = new Thickness(5, 5, 5, 5),
+                    };
+                    var tapGestureRecognizer = new TapGestureRecognizer();
+                    tapGestureRecognizer.Tapped += TapGestureRecognizer3_Tapped;
+                    img.GestureRecognizers.Add(tapGestureRecognizer);
+                    st1.Children.Add(img);
+                    string tr = dg;
+                    sendText.Text = "";
+
+                    var firebase = new FirebaseClient("https://chat-db.example/");
+
+                    var person = firebase.Child("EldadexMessages");
+
+                    var resultPerson = JsonConvert.SerializeObject(new EldadexMessages() { date = DateTime.Now.ToString(), message = tr, senderNumber = vendPhone, receiverNumber = custPhone, receiverName = custName, senderName = vendName, senderUrl = custUrl, category = cat, points = po, isAvailable = "", country = con, ch = "check" });
+
+                    await person.PostAsync(resultPerson);
+
+                    sc1.ScrollToAsync(st1, ScrollToPosition.End, true);
+                    Device.BeginInvokeOnMainThread(() => {
+                        pbar1.IsVisible = false;
+                        pbar1.IsRunning = false;
+                    });
+                }
+                catch (Exception)
+                {
+                    Device.BeginInvokeOnMainThread(() => {
+                        pbar1.IsVisible = false;
+                        pbar1.IsRunning = false;
+                    });
+                }
+            }
+            else
+            {
+                await DisplayAlert("Alert", "No internet Connectivity", "Ok");
+            }
+        }
+
+        public async Task<string> StoreImages(Stream imageStream,string name)
+        {
+            try
+            {
+                Random rnd = new Random();
+                int month = rnd.Next(10, 50000);
+                var st = await new FirebaseStorage("chat-files.example").Child(month.ToString()+name).PutAsync(imageStream);
+                imgurl = st;
+            }
+            catch (Exception)
+            {
+
+            }
+            return imgurl;
+           
+        }
+
+       
+        private void ImageButton_Clicked_1(System.Object sender, System.EventArgs e)
+        {
+            mainImage.IsVisible = false;
+        }
+    }
+}

@@ -1,0 +1,405 @@
+using Firebase.Database;
+using Firebase.Database.Query;
+using Firebase.Storage;
+using Eldadex.Model;
+using Plugin.FilePicker;
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+namespace Eldadex
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class settings : ContentPage
+	{
+		string imgurl = "";
+		public settings(Users ct)
+		{
+			InitializeComponent();
+			DependencyService.Get<IAdmobInterstitial>().Show("YOUR_ADMOB_INTERSTITIAL_UNIT_ID");
+			if (string.IsNullOrEmpty(ct.fullname))
+			{
+				ent1.Text = "";
+			}
+			else
+			{
+				ent1.Text = ct.fullname;
+			}
+			if (string.IsNullOrEmpty(ct.contact1))
+			{
+				ent2.Text = "";
+			}
+			else
+			{
+				ent2.Text = ct.contact1;
+			}
+			if (string.IsNullOrEmpty(ct.contact2))
+			{
+				ent3.Text = "";
+			}
+			else
+			{
+				ent3.Text = ct.contact2;
+			}
+			if (string.IsNullOrEmpty(ct.mailid))
+			{
+				ent4.Text = "";
+			}
+			else
+			{
+				ent4.Text = ct.mailid;
+			}
+			if (string.IsNullOrEmpty(ct.city))
+			{
+				ent5.Text = "";
+			}
+			else
+			{
+				ent5.Text = ct.city;
+			}
+			if (string.IsNullOrEmpty(ct.state))
+			{
+				ent6.Text = "";
+			}
+			else
+			{
+				ent6.Text = ct.state;
+			}
+			if (string.IsNullOrEmpty(ct.pincode))
+			{
+				ent7.Text = "";
+			}
+			else
+			{
+				ent7.Text = ct.pincode;
+			}
+			if (string.IsNullOrEmpty(ct.gender))
+			{
+				picker.SelectedIndex = 0;
+			}
+			else
+			{
+				picker.SelectedItem = ct.gender;
+			}
+			if (string.IsNullOrEmpty(ct.job))
+			{
+				ent8.Text = "";
+			}
+			else
+			{
+				ent8.Text = ct.job;
+			}
+			if (string.IsNullOrEmpty(ct.qualification))
+			{
+				ent81.Text = "";
+			}
+			else
+			{
+				ent81.Text = ct.qualification;
+			}
+			if (string.IsNullOrEmpty(ct.salary))
+			{
+				ent9.Text = "";
+			}
+			else
+			{
+				ent9.Text = ct.salary;
+			}
+			if (string.IsNullOrEmpty(ct.future2))
+			{
+				picker3.SelectedIndex = 0;
+			}
+			else
+			{
+				picker3.SelectedItem = ct.future2;
+			}
+			dt1.Date = ct.dob;
+			if (string.IsNullOrEmpty(ct.age))
+			{
+				ent10.Text = "";
+			}
+			else
+			{
+				ent10.Text = ct.age;
+			}
+			if (string.IsNullOrEmpty(ct.physicalStatus))
+			{
+				picker1.SelectedIndex = 0;
+			}
+			else
+			{
+				picker1.SelectedItem = ct.physicalStatus;
+			}
+			if (string.IsNullOrEmpty(ct.height))
+			{
+				ent11.Text = "";
+			}
+			else
+			{
+				ent11.Text = ct.height;
+			}
+			if (string.IsNullOrEmpty(ct.weight))
+			{
+				ent12.Text = "";
+			}
+			else
+			{
+				ent12.Text = ct.weight;
+			}
+			if (ct.profileUrl.Contains("prf"))
+			{
+				if (ct.gender == "Male")
+				{
+					img1.Source = "mprf.png";
+					imgurl = "mprf.png";
+				}
+				else
+				{
+					img1.Source = "fprf.png";
+					imgurl = "fprf.png";
+				}
+			}
+			else
+			{
+				img1.Source = ct.profileUrl;
+			}
+			if (string.IsNullOrEmpty(ct.language))
+			{
+				languageEnt.Text = "";
+			}
+			else
+			{
+				languageEnt.Text = ct.language;
+			}
+			if (string.IsNullOrEmpty(ct.createdby))
+			{
+				picker6.SelectedIndex = 0;
+			}
+			else
+			{
+				picker6.SelectedItem = ct.createdby;
+			}
+			if (string.IsNullOrEmpty(ct.aboutmyself))
+			{
+				myEnt.Text = "";
+			}
+			else
+			{
+				myEnt.Text = ct.aboutmyself;
+			}
+			if (string.IsNullOrEmpty(ct.aboutMypartner))
+			{
+				partnerEnt.Text = "";
+			}
+			else
+			{
+				partnerEnt.Text = ct.aboutMypartner;
+			}
+			if (string.IsNullOrEmpty(ct.mathFollowed))
+			{
+				mathEnt.Text = "";
+			}
+			else
+			{
+				mathEnt.Text = ct.mathFollowed;
+			}
+			if (string.IsNullOrEmpty(ct.bornOrReverted))
+			{
+				bonEnt.Text = "";
+			}
+			else
+			{
+				bonEnt.Text = ct.bornOrReverted;
+			}
+			if (string.IsNullOrEmpty(ct.relegiousInterest))
+			{
+				picker7.SelectedIndex = 0;
+			}
+			else
+			{
+				picker7.SelectedItem = ct.relegiousInterest;
+			}
+			if (string.IsNullOrEmpty(ct.country))
+			{
+				contEnt.Text = "";
+			}
+			else
+			{
+				contEnt.Text = ct.country;
+			}
+		}
+
+
+		private async void Btn1_Clicked(object sender, EventArgs e)
+		{
+			pbar1.IsRunning = true;
+			pbar1.IsVisible = true;
+			if (string.IsNullOrEmpty(ent1.Text) || string.IsNullOrEmpty(ent2.Text) || string.IsNullOrEmpty(ent4.Text) || string.IsNullOrEmpty(ent5.Text)
+				|| string.IsNullOrEmpty(ent7.Text) || string.IsNullOrEmpty(ent1.Text) || string.IsNullOrEmpty(ent1.Text) || string.IsNullOrEmpty(ent10.Text))
+			{
+
+				await DisplayAlert("Alert", "Please enter all mandatory fields", "Ok");
+				pbar1.IsRunning = false;
+				pbar1.IsVisible = false;
+				return;
+			}
+
+			else
+			{
+				string imh = "";
+				if (imgurl.Contains("prf"))
+				{
+					if (picker.SelectedIndex == 0)
+					{
+						imh = "mprf.png";
+					}
+					else
+					{
+						imh = "fprf.png";
+					}
+				}
+				else
+				{
+					imh = imgurl;
+				}
+				FirebaseClient firebase = new FirebaseClient("https://profiles-app.example/");
+				var fire = (await firebase
+				  .Child("Users")
+				  .OnceAsync<Eldadex.Model.Users>()).Where(item => item.Object.id == App.id).FirstOrDefault();
+				await firebase
+				.Child("Users")
+				.Child(fire.Key).PutAsync(new Eldadex.Model.Users()
+				{
+					fullname = ent1.Text,
+					contact1 = ent2.Text,
+					contact2 = ent3.Text,
+					mailid = ent4.Text,
+					city = ent5.Text,
+					state = ent6.Text,
+					pincode = ent7.Text,
+					gender = picker.SelectedItem.ToString(),
+					job = ent8.Text,
+					qualification = ent81.Text,
+					salary = ent9.Text,
+					future1 = "",
+					future2 = picker3.SelectedItem.ToString(),
+					dob = fire.Object.dob,
+					age = ent10.Text,
+					physicalStatus = picker1.SelectedItem.ToString(),
+					height = ent11.Text,
+					weight = ent12.Text,
+					country = contEnt.Text,
+					password = fire.Object.password,
+					dateOfCreation = DateTime.Today.Date,
+					maritalStatus = fire.Object.maritalStatus,
+					id = fire.Object.id,
+					isActivated = "true",
+					profileUrl = imh,
+					aboutMypartner = partnerEnt.Text,
+					aboutmyself = myEnt.Text,
+					mathFollowed = mathEnt.Text,
+					bornOrReverted = bonEnt.Text,
+					createdby = picker6.SelectedItem.ToString(),
+					language = languageEnt.Text,
+					relegiousInterest = picker7.SelectedItem.ToString()
+				});
+
+
+			}
+			pbar1.IsRunning = false;
+			pbar1.IsVisible = false;
+			await DisplayAlert("Success", "Congrats your profile have been successfully updated", "Ok");
+		}
+
+		private async void Btn2_Clicked(object sender, EventArgs e)
+		{
+
+			Device.BeginInvokeOnMainThread(() =>
+			{
+				pbar1.IsVisible = true;
+				pbar1.IsRunning = true;
+			});
+			await DeletePerson(App.id);
+			await DisplayAlert("Done", "Deleted", "Ok");
+			await Navigation.PopModalAsync();
+			Device.BeginInvokeOnMainThread(() =>
+			{
+				pbar1.IsVisible = false;
+				pbar1.IsRunning = false;
+			});
+		}
+
+		public async Task DeletePerson(string id)
+		{
+			FirebaseClient firebase = new FirebaseClient("https://profiles-app.example/");
+			var fire = (await firebase
+				.Child("Users")
+				.OnceAsync<Users>()).Where(item => item.Object.id == id).FirstOrDefault();
+			await firebase.Child("Users").Child(fire.Key).DeleteAsync();
+
+		}
+
+		async void OnTapGestureRecognizerTapped2(object sender, EventArgs e)
+		{
+			Device.BeginInvokeOnMainThread(() =>
+			{
+				pbar11.IsVisible = true;
+				pbar11.IsRunning = true;
+			});
+			var fil = await CrossFilePicker.Current.PickFile();
+			if (fil != null)
+			{
+				await StoreImages(fil.GetStream());
+				img1.Source = ImageSource.FromStream(() => { return fil.GetStream(); });
+				await DisplayAlert("done", "Uploaded the image,Click update to update profile pic", "Ok");
+			}
+			Device.BeginInvokeOnMainThread(() =>
+			{
+				pbar11.IsVisible = false;
+				pbar11.IsRunning = false;
+			});
+
+
+		}
+
+
+
+		public async Task<string> StoreImages(Stream imageStream)
+		{
+
+			try
+			{
+				byte[] nameBytes = new byte[16];
+				using (var rng = RandomNumberGenerator.Create())
+				{
+					rng.GetBytes(nameBytes);
+				}
+
+				string dd = BitConverter.ToString(nameBytes).Replace("-", "").ToLowerInvariant();
+				await new FirebaseStorage("profiles-app.example")
+			.Child(dd.ToString() + ".jpg")
+			.PutAsync(imageStream);
+
+				var urlTask = new FirebaseStorage("profiles-app.example")
+				  .Child(dd.ToString() + ".jpg").GetDownloadUrlAsync();
+				imgurl = await urlTask;
+
+			}
+			catch (Exception)
+			{
+				Device.BeginInvokeOnMainThread(() =>
+				{
+					pbar11.IsVisible = false;
+					pbar11.IsRunning = false;
+				});
+			}
+			return imgurl;
+		}
+
+
+
+	}
+}

@@ -1,0 +1,105 @@
+using Firebase.Database;
+using Firebase.Database.Query;
+using Firebase.Storage;
+using Eldadex.Model;
+using Plugin.FilePicker;
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+
+namespace Eldadex
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class upload : ContentPage
+    {
+        string imgurl = "";
+        public upload()
+        {
+            InitializeComponent();
+            DependencyService.Get<IAdmobInterstitial>().Show("ca-app-pub-0000000000000000/0000000000");
+        }
+        async void ImageButton_Clicked(object sender, EventArgs e)
+        {
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                pbar1.IsVisible = true;
+                pbar1.IsRunning = true;
+            });
+           var f = await CrossFilePicker.Current.PickFile();
+           
+           
+           
+            
+            if(f==null)
+            {
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    pbar1.IsVisible = false;
+                    pbar1.IsRunning = false;
+                });
+                return;
+            }
+           
+           
+            var fileUrl =await StoreImages(f.GetStream(), f.FileName);
+           
+            var firebase = new FirebaseClient("https://YOUR_FIREBASE_PROJECT.firebaseio.com/");
+            var db = (await firebase.Child("Users").OnceAsync<Users>()).Where(user => user.Object.id == App.id).FirstOrDefault();
+
+
+            await firebase.Child("Users").Child(db.Key).PutAsync(new Users() { fullname =db.Object.fullname,contact1= db.Object.contact1, contact2 = db.Object.contact2, mailid = db.Object.mailid, city = db.Object.city, state = db.Object.state, pincode = db.Object.pincode, gender = db.Object.gender, job = db.Object.job, qualification = db.Object.qualification, salary = db.Object.salary, future1 = fileUrl, future2 = db.Object.future2, dob =db.Object.dob,age=db.Object.age, physicalStatus = db.Object.physicalStatus, height = db.Object.height, weight = db.Object.weight, 
+                country = db.Object.country, password = db.Object.password, dateOfCreation = DateTime.Today.Date, maritalStatus = db.Object.maritalStatus,id=db.Object.id,
+                isActivated=db.Object.isActivated,profileUrl=db.Object.profileUrl,aboutMypartner=db.Object.aboutMypartner,aboutmyself=db.Object.aboutmyself,bornOrReverted=db.Object.bornOrReverted,mathFollowed=db.Object.mathFollowed,createdby=db.Object.createdby,language=db.Object.language,relegiousInterest=db.Object.relegiousInterest});
+            await DisplayAlert("done", "Biodata uploaded ,go to View Biodata section to view your biodata", "Ok");
+            await Navigation.PopModalAsync();
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                pbar1.IsVisible = false;
+                pbar1.IsRunning = false;
+            });
+        }
+        public async Task<string> StoreImages(Stream imageStream, String name)
+        {
+
+            try
+            {
+                Random r = new Random();
+                string d = "";
+                if (name.Contains(".png") || name.Contains(".jpg") || name.Contains(".jpeg"))
+                {
+                    d = r.Next(100, 10000).ToString() + ".jpg";
+                }
+              
+                  if(name.Contains(".pdf"))
+                {
+                    d = r.Next(100, 10000).ToString() + ".pdf";
+                }
+                if (name.Contains(".doc"))
+                {
+                    d = r.Next(100, 10000).ToString() + ".doc";
+                }
+
+
+                var stt = await new FirebaseStorage("YOUR_FIREBASE_PROJECT.appspot.com")
+                    .Child(d)
+                    .PutAsync(imageStream);
+              
+                var url = await new FirebaseStorage("YOUR_FIREBASE_PROJECT.appspot.com")
+                    .Child(d)
+                   .GetDownloadUrlAsync();
+                
+                imgurl = url;
+
+            }
+            catch (Exception)
+            {
+                
+            }
+            return imgurl;
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Eldadex
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class view : ContentPage
+    {
+        /// <summary>
+        /// kk is the biodata URL; empty or whitespace shows an alert and leaves both web1 and img1
+        /// hidden.
+        /// </summary>
+        public view(string kk)
+        {
+            InitializeComponent();
+            // The interstitial is requested before the content is chosen, so it shows on every
+            // open, including when nothing was uploaded.
+            DependencyService.Get<IAdmobInterstitial>().
+                       Show("ca-app-pub-0000000000000000/0000000000");
+            // Extension check is a substring match, so a URL containing ".jpg" anywhere counts as
+            // an image.
+            if (String.IsNullOrWhiteSpace(kk))
+            {
+                DisplayAlert("Alert", "User has not uploaded biodata", "Ok");
+            }
+            else if (kk.Contains(".png") || kk.Contains(".jpg") || kk.Contains(".jpeg"))
+            {
+                web1.IsVisible = false;
+                img1.IsVisible = true;
+                img1.Source = kk;
+            }
+            else
+            {
+                web1.IsVisible = true;
+                img1.IsVisible = false;
+                // kk is appended unencoded, so query characters in it become part of the viewer's
+                // own query string.
+                web1.Source = new Uri("https://docs.google.com/gview?embedded=true&url=" + kk);
+            }
+           
+        }
+    }
+}

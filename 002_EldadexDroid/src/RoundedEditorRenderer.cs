@@ -1,0 +1,22 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+using Eldadex.Droid;
+
+[assembly: ExportRenderer(typeof(FormsEditor), typeof(RoundedEditorRenderer))]
+namespace Eldadex.Droid
+{
+    public class RoundedEditorRenderer : EditorRenderer
+    {
+        protected override void OnElementChanged(ElementChangedEventArgs<Editor> e)
+        {
+            base.OnElementChanged(e);
+            
+            if (Control != null)
+            {
+                Control.Background = Forms.Context.GetDrawable(Resource.Drawable.rounded_editor);
+
+            }
+        }
+    }
+}
