@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using Eldadex.Extentions;
 
 namespace Eldadex
 {

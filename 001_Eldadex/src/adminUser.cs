@@ -1,6 +1,5 @@
 using Firebase.Database;
 using Firebase.Database.Query;
-using Firebase.Database.Offline;
 using Xamarin.Forms;
 using Eldadex.Model;
 

@@ -9,7 +9,6 @@ using Firebase.Database.Query;
 using Firebase.Database;
 using System.Collections.Specialized;
 using Eldadex.Model;
-using Eldadex.DataStorage;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using Firebase.Database;
-using Eldadex.Helper;
 using Eldadex.Model;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

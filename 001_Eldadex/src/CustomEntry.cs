@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Eldadex
+{
+    /// <summary>
+    /// Entry with no added behaviour, so the platform renderer can target it.
+    /// </summary>
+    public class CustomEntry : Entry
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Eldadex
+{
+    /// <summary>
+    /// ViewCell of the messages list.
+    /// </summary>
+    public class CustomViewCell : ViewCell
+    {
+    }
+}
