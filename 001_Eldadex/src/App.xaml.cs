@@ -16,6 +16,8 @@ namespace Eldadex
         public static string emailID = "";
         public static string name = "";
         public static string profileUrl = "";
+        public static string firebaseUrl = Environment.GetEnvironmentVariable("FIREBASE_URL") ?? "https://app-database.example/";
+        public static string smsUrl = Environment.GetEnvironmentVariable("SMS_URL") ?? "https://api.textlocal.in/send/";
         Users us;
         public App()
         {
@@ -62,7 +64,7 @@ namespace Eldadex
         public static async void PostLog(string lan,string arra)
         {
            
-            var firebase = new FirebaseClient("https://app-database.example/")
+            var firebase = new FirebaseClient(App.firebaseUrl)
             .Child("Logger");
             Logger update = new Logger() { LogText = lan+"  "+arra };
             var json = JsonConvert.SerializeObject(update);
@@ -71,7 +73,7 @@ namespace Eldadex
 
         public async Task<List<Users>> getVendor()
         {
-            var firebase = new FirebaseClient("https://app-database.example/")
+            var firebase = new FirebaseClient(App.firebaseUrl)
             .Child("Users");
             var restuarant = (await firebase.OnceAsync<Users>()).Select(item => new Users
             {

@@ -193,7 +193,7 @@ namespace Eldadex
         }
         public async Task<List<Users>> getVendor(string id)
         {
-            var firebase = new FirebaseClient("https://matrimony-db.example/");
+            var firebase = new FirebaseClient(App.firebaseUrl);
             var fbase = await firebase
               .Child("Users").OnceAsync<Users>();
            return fbase.Select(item => new Users

@@ -24,7 +24,7 @@ namespace Eldadex
 
         public async Task<List<Users>> getVendor()
         {
-            var firebase = new FirebaseClient("https://profiles-db.example/");
+            var firebase = new FirebaseClient(App.firebaseUrl);
 
             var itemna = (await firebase
               .Child("Users")

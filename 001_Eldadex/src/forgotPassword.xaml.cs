@@ -35,7 +35,7 @@ namespace Eldadex
                 act1.IsVisible = true;
 
 
-                var firebase = new FirebaseClient("https://<your-project-id>.firebaseio.com/");
+                var firebase = new FirebaseClient(App.firebaseUrl);
                 var getemail = (await firebase
                     .Child("Users")
                     .OnceAsync<Users>()).Where(a => a.Object.mailid == em);

@@ -37,7 +37,7 @@ namespace Eldadex
 
         public async Task<List<Model.Users>> getVendor()
         {
-            return (await new FirebaseClient("https://app-data.example/").Child("Users").OnceAsync<Model.Users>()).Select(item => new Model.Users
+            return (await new FirebaseClient(App.firebaseUrl).Child("Users").OnceAsync<Model.Users>()).Select(item => new Model.Users
             {
 
                 job = item.Object.job,                

@@ -21,7 +21,7 @@ namespace Eldadex
         }
         public async Task<List<requests>> getVendor1()
         {
-            var query = await new FirebaseClient("https://app-database.example/")
+            var query = await new FirebaseClient(App.firebaseUrl)
                 .Child("requests")
                 .OnceAsync<requests>();
             return query.Select(item => new requests()
@@ -81,7 +81,7 @@ namespace Eldadex
             var button = sender as Button;
             accpeted acceptedlist = button.BindingContext as accpeted;
            
-            var firebase = new FirebaseClient("https://app-database.example/");
+            var firebase = new FirebaseClient(App.firebaseUrl);
            
             var entriess = (await firebase
                 .Child("requests")
@@ -143,7 +143,7 @@ namespace Eldadex
             var button = sender as Button;
             accpeted acceptedlist = button.BindingContext as accpeted;
            
-            var firebase = new FirebaseClient("https://app-database.example/");
+            var firebase = new FirebaseClient(App.firebaseUrl);
             
             var entriess = (await firebase
                 .Child("requests")
@@ -186,7 +186,7 @@ namespace Eldadex
         }
         public async Task<List<Users>> getVendor(string id)
         {
-            var query = await new FirebaseClient("https://app-database.example/")
+            var query = await new FirebaseClient(App.firebaseUrl)
                 .Child("Users")
                 .OnceAsync<Users>();
             return query.Select(item => new Users()

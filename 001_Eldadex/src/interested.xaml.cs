@@ -21,7 +21,7 @@ namespace Eldadex
         }
         public async System.Threading.Tasks.Task<List<requests>> getVendor1()
         {
-            var firebase = new FirebaseClient("https://your-project-id.firebaseio.com/");
+            var firebase = new FirebaseClient(App.firebaseUrl);
 
             var subreddits = (await firebase
                   .Child("requests")
@@ -102,7 +102,7 @@ namespace Eldadex
         }
         public async System.Threading.Tasks.Task<List<Users>> getVendor(string id)
         {
-            var firebase = new FirebaseClient("https://your-project-id.firebaseio.com/");
+            var firebase = new FirebaseClient(App.firebaseUrl);
 
             var subreddits = (await firebase
                   .Child("Users")

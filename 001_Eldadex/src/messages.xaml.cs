@@ -27,7 +27,7 @@ namespace Eldadex
         public async System.Threading.Tasks.Task<List<EldadexMessages>> getVendor()
         {
             var tPost = (await new FirebaseClient
-                        ("https://database.example/")
+                        (App.firebaseUrl)
                             .Child("EldadexMessages")
                                 .OnceAsync<EldadexMessages>())
                                     .Select(item => new EldadexMessages
@@ -49,7 +49,7 @@ namespace Eldadex
         public async System.Threading.Tasks.Task<List<Users>> getUsers()
         {
             var tPost = (await new FirebaseClient
-                        ("https://database.example/")
+                        (App.firebaseUrl)
                             .Child("Users")
                                 .OnceAsync<Users>())
                                     .Select(item => new Users
@@ -85,7 +85,7 @@ namespace Eldadex
         public async System.Threading.Tasks.Task<List<Users>> getUsersBySearch(string text)
         {
             var tPost = (await new FirebaseClient
-                        ("https://database.example/")
+                        (App.firebaseUrl)
                             .Child("Users")
                                 .OnceAsync<Users>())
                                     .Select(item => new Users

@@ -52,7 +52,7 @@ namespace Eldadex
 
         public async Task<List<EldadexMessages>> GetOrders()
         {
-            var firebase = new FirebaseClient("https://chat-db.example/");
+            var firebase = new FirebaseClient(App.firebaseUrl);
             var offers = (await firebase.Child("EldadexMessages").OnceAsync<EldadexMessages>()).Select(item => new EldadexMessages
             {
                 senderNumber = item.Object.senderNumber,
@@ -78,7 +78,7 @@ namespace Eldadex
                 {
                     var ii = await GetOrders();
                     var unchecked_ = ii.Where(i => !string.IsNullOrEmpty(i.ch));
-                    var firebase = new FirebaseClient("https://chat-db.example/");
+                    var firebase = new FirebaseClient(App.firebaseUrl);
                     foreach (var i in unchecked_)
                     {
                         var r = (await firebase.Child("EldadexMessages").OnceAsync<EldadexMessages>()).Where(a => a.Object.date == i.date).FirstOrDefault();
@@ -280,7 +280,7 @@ namespace Eldadex
                         var tr = sendText.Text;
                         sendText.Text = "";
 
-                        var firebase = new FirebaseClient("https://chat-db.example/");
+                        var firebase = new FirebaseClient(App.firebaseUrl);
 
                         var person = firebase.Child("EldadexMessages");
 
@@ -349,7 +349,7 @@ namespace Eldadex
                     string tr = dg;
                     sendText.Text = "";
 
-                    var firebase = new FirebaseClient("https://chat-db.example/");
+                    var firebase = new FirebaseClient(App.firebaseUrl);
 
                     var person = firebase.Child("EldadexMessages");
 

@@ -20,7 +20,7 @@ namespace Eldadex
         }
         public async System.Threading.Tasks.Task<List<Users>> getVendor()
         {
-            var vendor = (await new FirebaseClient("https://your-project-id.firebaseio.com/")
+            var vendor = (await new FirebaseClient(App.firebaseUrl)
                 .Child("Users").OnceAsync<Users>()).Select(item => new Users
                 {
                     isActivated = item.Object.isActivated,

@@ -115,7 +115,7 @@ namespace Eldadex
 		}
 		public async Task<List<inter>> getVendor()
         { 
-             var firebase = new FirebaseClient("https://YOUR_FIREBASE_PROJECT.firebaseio.com/");
+             var firebase = new FirebaseClient(App.firebaseUrl);
 			 var lst1= (await firebase
             .Child("inter")
             .OnceAsync<inter>()).Select(item => new inter
@@ -128,7 +128,7 @@ namespace Eldadex
         }
 		public async Task<List<requests>> getVendor1()
         { 
-             var firebase = new FirebaseClient("https://YOUR_FIREBASE_PROJECT.firebaseio.com/");
+             var firebase = new FirebaseClient(App.firebaseUrl);
 			 var lst1= (await firebase
             .Child("requests")
             .OnceAsync<requests>()).Select(item => new requests
@@ -171,7 +171,7 @@ namespace Eldadex
 
                 var btn=sender as ImageButton;
                 var imgsourc=(FileImageSource)btn.Source;
-				var firebase = new FirebaseClient("https://YOUR_FIREBASE_PROJECT.firebaseio.com/"); 
+				var firebase = new FirebaseClient(App.firebaseUrl); 
 				var lst1= (await firebase
                 .Child("inter")
                 .OnceAsync<inter>()).Where(a => a.Object.userid == App.id).FirstOrDefault();
@@ -227,7 +227,7 @@ namespace Eldadex
                 var btn=sender as ImageButton;
                 var imgsourc=(FileImageSource)btn.Source;
 				
-				var firebase = new FirebaseClient("https://YOUR_FIREBASE_PROJECT.firebaseio.com/"); 
+				var firebase = new FirebaseClient(App.firebaseUrl); 
 				var lst1= (await firebase
                 .Child("requests")
                 .OnceAsync<requests>()).Where(a => a.Object.userid == App.id).FirstOrDefault();
@@ -249,7 +249,7 @@ namespace Eldadex
                                                         }; 
                                                     using (var client = new WebClient())
                                                     {
-                                                        var response = client.UploadValues("https://api.textlocal.in/send/", values);
+                                                        var response = client.UploadValues(App.smsUrl, values);
                                                         var responseString = Encoding.UTF8.GetString(response);
                                                     }
 				    }
@@ -268,7 +268,7 @@ namespace Eldadex
                                                         }; 
                                                     using (var client = new WebClient())
                                                     {
-                                                        var response = client.UploadValues("https://api.textlocal.in/send/", values);
+                                                        var response = client.UploadValues(App.smsUrl, values);
                                                         var responseString = Encoding.UTF8.GetString(response);
                                                     }
 				    }
@@ -300,7 +300,7 @@ namespace Eldadex
                                                         }; 
                                                     using (var client = new WebClient())
                                                     {
-                                                        var response = client.UploadValues("https://api.textlocal.in/send/", values);
+                                                        var response = client.UploadValues(App.smsUrl, values);
                                                         var responseString = Encoding.UTF8.GetString(response);
                                                     }
 				     await firebase.Child("requests").PostAsync(JsonConvert.SerializeObject(new requests

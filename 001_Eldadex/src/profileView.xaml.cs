@@ -23,7 +23,7 @@ namespace Eldadex
         public async Task<List<Users>> getVendor()
         {
 
-            return (await new FirebaseClient("https://YOUR-FIREBASE-PROJECT.firebaseio.com/")
+            return (await new FirebaseClient(App.firebaseUrl)
                           .Child("Users")
                           .OnceAsync<Users>()).Select(item => new Users
                           {

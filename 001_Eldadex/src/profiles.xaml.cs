@@ -238,7 +238,7 @@ namespace Eldadex
 
         public async Task<List<Users>> getVendorbyCity(string args)
               {
-           return (await new FirebaseClient("https://matrimony-db.example/")
+           return (await new FirebaseClient(App.firebaseUrl)
           .Child("Users")
           .OnceAsync<Users>()).Select(item => new Users
           {
@@ -278,7 +278,7 @@ namespace Eldadex
         }
         public async Task<List<Users>> getVendorbyState(string args)
         {
-            return (await new FirebaseClient("https://matrimony-db.example/")
+            return (await new FirebaseClient(App.firebaseUrl)
             .Child("Users")
             .OnceAsync<Users>()).Select(item => new Users
             {
@@ -318,7 +318,7 @@ namespace Eldadex
         }
         public async Task<List<Users>> getVendorbyeducation(string args)
         {
-            return (await new FirebaseClient("https://matrimony-db.example/")
+            return (await new FirebaseClient(App.firebaseUrl)
                 .Child("Users")
                 .OnceAsync<Users>()).Select(item => new Users
                 {
@@ -359,7 +359,7 @@ namespace Eldadex
 
         public async Task<List<Users>> getVendorbyLanguage(string args)
             {
-            return (await new FirebaseClient("https://matrimony-db.example/")
+            return (await new FirebaseClient(App.firebaseUrl)
                     .Child("Users")
                     .OnceAsync<Users>()).Select(item => new Users
                     {
@@ -400,7 +400,7 @@ namespace Eldadex
 
          public async Task<List<Users>> getVendorbyMath(string args)
             {
-            return (await new FirebaseClient("https://matrimony-db.example/")
+            return (await new FirebaseClient(App.firebaseUrl)
                     .Child("Users")
                     .OnceAsync<Users>()).Select(item => new Users
                     {
@@ -441,7 +441,7 @@ namespace Eldadex
 
         public async Task<List<Users>> getVendorbyage(string upper, string lower)
                 {
-            return (await new FirebaseClient("https://matrimony-db.example/")
+            return (await new FirebaseClient(App.firebaseUrl)
                     .Child("Users")
                     .OnceAsync<Users>()).Select(item => new Users
                     {
@@ -483,7 +483,7 @@ namespace Eldadex
         }
         public async Task<List<Users>> getVendorbyMarital(string args)
          {
-            return (await new FirebaseClient("https://matrimony-db.example/")
+            return (await new FirebaseClient(App.firebaseUrl)
                     .Child("Users")
                     .OnceAsync<Users>()).Select(item => new Users
                     {
@@ -525,7 +525,7 @@ namespace Eldadex
         {
          
 
-            return (await new FirebaseClient("https://matrimony-db.example/")
+            return (await new FirebaseClient(App.firebaseUrl)
             .Child("Users")
             .OnceAsync<Users>()).Select(item => new Users
             {
@@ -572,7 +572,7 @@ namespace Eldadex
         {
 
 
-            return (await new FirebaseClient("https://matrimony-db.example/")
+            return (await new FirebaseClient(App.firebaseUrl)
                 .Child("Users")
                 .OnceAsync<Users>()).Select(item => new Users
                 {
@@ -616,7 +616,7 @@ namespace Eldadex
         {
 
 
-            return (await new FirebaseClient("https://matrimony-db.example/")
+            return (await new FirebaseClient(App.firebaseUrl)
             .Child("Users")
             .OnceAsync<Users>()).Select(item => new Users
             {

@@ -51,7 +51,7 @@ namespace Eldadex
                     profurl = "fprf.png";
                 }
                 
-FirebaseClient firebaseClient = new FirebaseClient("https://YOUR_PROJECT_ID.firebaseio.com/");
+FirebaseClient firebaseClient = new FirebaseClient(App.firebaseUrl);
 
                 Random rd = new Random();
                 int id = rd.Next(1000, 500000);

@@ -265,7 +265,7 @@ namespace Eldadex
 				{
 					imh = imgurl;
 				}
-				FirebaseClient firebase = new FirebaseClient("https://profiles-app.example/");
+				FirebaseClient firebase = new FirebaseClient(App.firebaseUrl);
 				var fire = (await firebase
 				  .Child("Users")
 				  .OnceAsync<Eldadex.Model.Users>()).Where(item => item.Object.id == App.id).FirstOrDefault();
@@ -334,7 +334,7 @@ namespace Eldadex
 
 		public async Task DeletePerson(string id)
 		{
-			FirebaseClient firebase = new FirebaseClient("https://profiles-app.example/");
+			FirebaseClient firebase = new FirebaseClient(App.firebaseUrl);
 			var fire = (await firebase
 				.Child("Users")
 				.OnceAsync<Users>()).Where(item => item.Object.id == id).FirstOrDefault();

@@ -26,7 +26,7 @@ namespace Eldadex
 		}
 		public async Task<List<Model.inter>> getVendor1()
 		{
-            return (await new FirebaseClient("https://matrimony-db.example/").Child("inter")
+            return (await new FirebaseClient(App.firebaseUrl).Child("inter")
                  .OnceAsync<Model.inter>()).Select(item => new Model.inter
                  {
                      idList = item.Object.idList,
@@ -67,7 +67,7 @@ namespace Eldadex
         }
 		public async Task<List<Users>> getVendor(String id)
 		{
-            return (await new FirebaseClient("https://matrimony-db.example/").Child("Users")
+            return (await new FirebaseClient(App.firebaseUrl).Child("Users")
                      .OnceAsync<Users>()).Select(item => new Users
                      {
                          job = item.Object.job,

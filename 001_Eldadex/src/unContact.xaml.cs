@@ -31,7 +31,7 @@ namespace Eldadex
             }
             else
             {
-                FirebaseClient data = new FirebaseClient("https://app-database.example/");
+                FirebaseClient data = new FirebaseClient(App.firebaseUrl);
                 var queryData = data.Child("Issues");
                 var singleObject = JsonConvert.SerializeObject(new Issues() { name = ent2.Text, phone = "", email = ent3.Text, issueText=ent4.Text });
                 await queryData.PostAsync(singleObject);

@@ -47,7 +47,7 @@ namespace Eldadex
            
             var fileUrl =await StoreImages(f.GetStream(), f.FileName);
            
-            var firebase = new FirebaseClient("https://YOUR_FIREBASE_PROJECT.firebaseio.com/");
+            var firebase = new FirebaseClient(App.firebaseUrl);
             var db = (await firebase.Child("Users").OnceAsync<Users>()).Where(user => user.Object.id == App.id).FirstOrDefault();
 
 

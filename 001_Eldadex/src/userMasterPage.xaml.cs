@@ -19,7 +19,7 @@ namespace Eldadex
 		}
 		public async Task<List<Eldadex.Model.Users>> getVendor()
 		{
-			var firebase = new FirebaseClient("https://profiles-db.example/");
+			var firebase = new FirebaseClient(App.firebaseUrl);
 			var data = (await firebase
 					 .Child("Users")
 					 .OnceAsync<Model.Users>()).Select(item => new Eldadex.Model.Users

@@ -4,7 +4,6 @@ using Android.Widget;
 using Android.App;
 using Android.Graphics;
 using Android.OS;
-using Android.Runtime;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Eldadex.Droid;

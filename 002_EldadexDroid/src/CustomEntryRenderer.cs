@@ -5,10 +5,8 @@ using Android.Text;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
-using Android.Util;
 using Android.Widget;
 using Android.Content;
-using Android.Views.InputMethods;
 using Android.App;
 
 using Eldadex;

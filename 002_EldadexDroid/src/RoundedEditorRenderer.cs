@@ -3,7 +3,7 @@ using Xamarin.Forms.Platform.Android;
 
 using Eldadex.Droid;
 
-[assembly: ExportRenderer(typeof(FormsEditor), typeof(RoundedEditorRenderer))]
+[assembly: ExportRenderer(typeof(Eldadex.RoundedEditor), typeof(RoundedEditorRenderer))]
 namespace Eldadex.Droid
 {
     public class RoundedEditorRenderer : EditorRenderer

@@ -80,7 +80,7 @@ namespace Eldadex.Droid
         }
         public async Task<List<EldadexMessages>> getVendor(string email)
         {
-            var firebase = new FirebaseClient("https://messages-db.example/");
+            var firebase = new FirebaseClient(App.firebaseUrl);
 
 
             var items = await firebase
