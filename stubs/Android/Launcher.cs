@@ -1,5 +1,5 @@
 // Stand-in for Android's home-screen launcher and the process Android starts for an app (not part of Mono.Android):
-// Start runs the app's main looper on its own thread and launches the activity; Show prints what a person would
+// Start runs the app's main looper on its own thread, makes the app's Personal folder and launches the activity; Show prints what a person would
 // see and keeps it in Seen; an exception that escapes on the main thread is the app's crash, printed and kept.
 using System;
 using System.Collections.Generic;
@@ -17,6 +17,8 @@ namespace Android.App
         {
             Looper.MainLooper?.Quit();
             Looper.PrepareMainLooper();
+            // As Android gives every app its files folder, the app's Personal folder exists from the start.
+            Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create);
             Application.Context = new Application();
             new Handler(Looper.MainLooper).Post(() => Application.Context.StartActivity(new Intent(Application.Context, activity)));
         }
