@@ -66,13 +66,12 @@ namespace Eldadex
             {
                 if (CrossConnectivity.Current.IsConnected)
                 {
-                    Device.BeginInvokeOnMainThread(() =>
                    {
                        pbar1.IsVisible = true;
                        pbar1.IsRunning = true;
                        txt1r.IsVisible = false;
                        txt1r.Text = "";
-                   });
+                   }
                     if (string.IsNullOrEmpty(phone.Text) || string.IsNullOrEmpty(PasswordEntry.Text))
                     {
                         txt1r.IsVisible = true;
@@ -101,7 +100,7 @@ namespace Eldadex
                                         },
                                         Detail = new NavigationPage(new profiles(g[0]))
                                     };
-                                    await Navigation.PushModalAsync(new homePage());
+                                    await Application.Current.MainPage.Navigation.PushModalAsync(new homePage());
                                     phone.Text = "";
                                     PasswordEntry.Text = "";
                                     IsOpen = false;
