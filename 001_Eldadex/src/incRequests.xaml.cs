@@ -8,6 +8,7 @@ using Xamarin.Forms.Xaml;
 using Firebase.Database;
 using Firebase.Database.Query;
 using Eldadex.Model;
+using Newtonsoft.Json;
 
 namespace Eldadex
 {
@@ -89,7 +90,7 @@ namespace Eldadex
             
             string newcontent = entriess.Object.accpetedList;
             string newcontent1 = entriess.Object.idList;
-            newcontent = newcontent + acceptedlist.id + ",";
+            newcontent = newcontent + App.id + ",";
             newcontent1 = newcontent1.Replace(App.id + ",", "");
             await firebase
                     .Child("requests")
@@ -99,7 +100,12 @@ namespace Eldadex
             var ownEntry = (await firebase
                 .Child("requests")
                 .OnceAsync<requests>()).Where(a => a.Object.userid == App.id).FirstOrDefault();
-
+            if (ownEntry == null)
+            {
+                await firebase.Child("requests").PostAsync(JsonConvert.SerializeObject(new requests() { userid = App.id, idList = "", accpetedList = acceptedlist.id + ",", rejectedList = "" }));
+            }
+            else
+            {
             string ownAccepted = ownEntry.Object.accpetedList;
             string ownIds = ownEntry.Object.idList;
             ownAccepted = ownAccepted + acceptedlist.id + ",";
@@ -108,6 +114,7 @@ namespace Eldadex
                     .Child("requests")
                     .Child(ownEntry.Key)
                     .PutAsync(new requests() { userid = ownEntry.Object.userid, idList = ownIds, accpetedList = ownAccepted, rejectedList = ownEntry.Object.rejectedList });
+            }
 
             List<accpeted> newList = new List<accpeted>();
             var data = await getVendor1();

@@ -284,7 +284,7 @@ namespace Eldadex
 					job = ent8.Text,
 					qualification = ent81.Text,
 					salary = ent9.Text,
-					future1 = "",
+					future1 = fire.Object.future1,
 					future2 = picker3.SelectedItem.ToString(),
 					dob = fire.Object.dob,
 					age = ent10.Text,

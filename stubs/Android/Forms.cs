@@ -130,7 +130,7 @@ namespace Xamarin.Forms.Platform.Android
 
             public IIsolatedStorageFile GetUserStoreForApplication()
             {
-                throw new NotSupportedException();
+                return new IsolatedStorageFile();
             }
 
             public void OpenUriAction(Uri uri)
@@ -151,6 +151,30 @@ namespace Xamarin.Forms.Platform.Android
             public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
             {
                 return new SizeRequest(new Size(Math.Min(widthConstraint, Phone.Width), Math.Min(heightConstraint, 40)));
+            }
+        }
+
+        /// <summary>The app's own storage (Forms keeps its image cache there): a folder in the machine's temp folder.</summary>
+        class IsolatedStorageFile : IIsolatedStorageFile
+        {
+            readonly string root = Path.Combine(Path.GetTempPath(), "eldadex-isolated-storage");
+
+            string Full(string path) => Path.Combine(root, path);
+
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Full(path)));
+                return Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
             }
         }
 

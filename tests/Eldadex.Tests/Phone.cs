@@ -71,7 +71,7 @@ namespace Eldadex.Tests
             {
                 id = id, fullname = name, gender = gender, mailid = id + "@mail.example", password = "pw" + id, isActivated = "true",
                 profileUrl = gender == "Male" ? "mprf.png" : "fprf.png", city = city, state = "Kerala", age = age, contact1 = "90000" + id,
-                maritalStatus = "Unmarried", language = "Malayalam", mathFollowed = "Shafi", qualification = "BSc", future1 = "", future2 = "Sunni"
+                pincode = "68000" + id, maritalStatus = "Unmarried", language = "Malayalam", mathFollowed = "Shafi", qualification = "BSc", future1 = "", future2 = "Shia"
             };
         }
 
@@ -99,6 +99,26 @@ namespace Eldadex.Tests
             Launcher.Start(typeof(Eldadex.Droid.splashActivity));
             WaitFor(() => Application.Current?.MainPage != null && Seen.Any(s => s.StartsWith("page:")), "the first page");
         }
+
+        /// <summary>Signs in through the welcome page's sheet, as a seeded user, and waits for the home dashboard.</summary>
+        protected homePage SignIn(string id)
+        {
+            Launch();
+            var page = WaitPage<MainPage>();
+            Click(page, "Sign In");
+            var sheet = Find<CustomBottomSheet>(page);
+            Type(sheet, "phone", id + "@mail.example");
+            Type(sheet, "PasswordEntry", "pw" + id);
+            Click(sheet, "Login");
+            var home = WaitPage<homePage>();
+            WaitFor(() => !string.IsNullOrEmpty(Named<Label>(home, "txt1").Text), "the dashboard");
+            return home;
+        }
+
+        /// <summary>Android's back button on a page shown over the main page.</summary>
+        protected static void Back() => Run(() => Application.Current.MainPage.Navigation.PopModalAsync());
+
+        protected static string Source(Image image) => Run(() => image.Source is UriImageSource uri ? uri.Uri.ToString() : (image.Source as FileImageSource)?.File);
 
         /// <summary>What the person saw since the launch: pages, alerts, notifications, share sheets, links.</summary>
         protected string[] Seen => Launcher.Seen.Skip(seenFrom).ToArray();

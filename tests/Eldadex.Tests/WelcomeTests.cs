@@ -40,13 +40,9 @@ namespace Eldadex.Tests
         public void SignInOpensTheSideMenuAndTheHomeDashboardAndSavesTheSignIn()
         {
             Seed(User("1", "Arif", "Male"), User("2", "Asha", "Female"));
-            var sheet = OpenSheet();
-            Type(sheet, "phone", "1@mail.example");
-            Type(sheet, "PasswordEntry", "pw1");
-            Click(sheet, "Login");
-            var home = WaitPage<homePage>();
+            var home = SignIn("1");
             Assert.IsType<MasterDetailPage>(Run(() => Application.Current.MainPage));
-            WaitFor(() => Named<Label>(home, "txt1").Text == "Arif", "the dashboard's name");
+            WaitFor(() => Named<Label>(home, "txt1").Text == "Arif" && Source(Named<Image>(home, "img1")) == "mprf.png", "the dashboard's name and photo");
             Assert.Equal("eldadex_978[1[Arif", System.IO.File.ReadAllText(SavedSignIn));
         }
 
