@@ -46,5 +46,18 @@ namespace Eldadex.Model
         public string relegiousInterest { get; set; }
         public string bornOrReverted { get; set; }
 
+        /// <summary>
+        /// One member is one id, so a list of matches holds each member once.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            return obj is Users other && other.id == id;
+        }
+
+        public override int GetHashCode()
+        {
+            return id == null ? 0 : id.GetHashCode();
+        }
+
     }
 }
