@@ -52,6 +52,13 @@ namespace Eldadex.Tests
             Put("", new JObject());
             Environment.SetEnvironmentVariable("PICK_FILE", null);
             Environment.SetEnvironmentVariable("SPEECH_TEXT", null);
+            OtherPhone();
+        }
+
+        /// <summary>Ends the app and moves to another phone: a new home folder, with no saved sign-in.</summary>
+        protected void OtherPhone()
+        {
+            Dispose();
             var home = Path.Combine(Work, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("HOME", home);

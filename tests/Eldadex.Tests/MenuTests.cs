@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using System.Linq;
+using Eldadex.Model;
+using Xamarin.Forms;
+using Xunit;
+using Launcher = Android.App.Launcher;
+
+namespace Eldadex.Tests
+{
+    /// <summary>The side menu, the new-message notification and the ads.</summary>
+    public class MenuTests : Phone
+    {
+        [Fact]
+        public void SideMenuOpensEachSectionAndLogsOut()
+        {
+            Seed(User("1", "Arif", "Male"), User("2", "Asha", "Female"));
+            Launch("1");
+            var main = Run(() => (MasterDetailPage)Application.Current.MainPage);
+            var menu = Run(() => main.Master);
+            NavigationItem Item(string number) => Find<NavigationItem>(menu, i => (string)i.CommandParameter == number);
+            WaitFor(() => Item("1").Command != null, "the side menu");
+            Assert.Equal(14, Run(() => All(menu).OfType<NavigationItem>().Count()));
+            var sections = new (string, Type)[]
+            {
+                ("1", typeof(profiles)), ("2", typeof(shortlisted)), ("3", typeof(interested)), ("4", typeof(incRequests)),
+                ("14", typeof(messages)), ("5", typeof(upload)), ("6", typeof(view)), ("7", typeof(settings)), ("8", typeof(contact)),
+                ("9", typeof(kiam)), ("10", typeof(man)), ("11", typeof(privacy))
+            };
+            foreach (var (number, page) in sections)
+            {
+                Run(() => main.IsPresented = true);
+                Tap(Item(number));
+                WaitFor(() => Top.GetType() == page && !main.IsPresented, page.Name);
+                Run(() => ((NavigationPage)main.Detail).PopAsync());
+            }
+            WaitSeen("alert \"Alert\": User has not uploaded biodata");
+            Tap(Item("12"));
+            WaitSeen("share sheet \"Eldadex\": Hi,looking for perfect partner");
+            Tap(Item("13"));
+            var until = DateTime.UtcNow.AddSeconds(20);
+            while (Launcher.IsRunning && DateTime.UtcNow < until)
+                System.Threading.Thread.Sleep(50);
+            Assert.False(Launcher.IsRunning);
+            Assert.False(File.Exists(SavedSignIn));
+        }
+
+        [Fact]
+        public void ANewMessageIsNotifiedWhileSignedIn()
+        {
+            Seed(User("1", "Arif", "Male"), User("2", "Asha", "Female"));
+            Put("EldadexMessages/m1", new EldadexMessages { senderNumber = "2@mail.example", receiverNumber = "1@mail.example", senderName = "Asha", message = "Salaam", ch = "check" });
+            Launch("1");
+            WaitSeen("notification: New Messages : Asha has sent you message,Please open Eldadex app and go to messages section");
+        }
+
+        [Fact]
+        public void AdsAskForBannersAndInterstitialsAndGetNone()
+        {
+            Seed(User("1", "Arif", "Male"));
+            var home = SignIn("1");
+            WaitSeen("banner ad ca-app-pub-XXXXXXXXXXXXXXXX/XXXXXXXXXX: no ad");
+            ClickImage(home, "rt2.png");
+            WaitPage<shortlisted>();
+            WaitSeen("interstitial ad ca-app-pub-XXXXXXXXXXXXXXXX/XXXXXXXXXX: no ad");
+        }
+    }
+}
