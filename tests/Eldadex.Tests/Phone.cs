@@ -31,6 +31,7 @@ namespace Eldadex.Tests
         protected static readonly string Url;
         protected static readonly string Work = Path.Combine(Path.GetTempPath(), "eldadex-tests-" + Environment.ProcessId);
         int seenFrom;
+        int crashesFrom = Launcher.Crashes.Length;
 
         static Phone()
         {
@@ -64,10 +65,14 @@ namespace Eldadex.Tests
             Environment.SetEnvironmentVariable("HOME", home);
         }
 
+        /// <summary>Ends the app; an exception that escaped on its main thread fails the test.</summary>
         public void Dispose()
         {
             if (Launcher.IsRunning)
                 Looper.MainLooper.Quit();
+            var crashes = Launcher.Crashes.Skip(crashesFrom).ToArray();
+            crashesFrom += crashes.Length;
+            Assert.True(crashes.Length == 0, "the app crashed: " + string.Join(" | ", crashes.Select(c => c.ToString())));
         }
 
         protected static string SavedSignIn => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.Create), "eldadex_978.txt");
