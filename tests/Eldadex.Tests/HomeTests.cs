@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using Xamarin.Forms;
 using Xunit;
-using Launcher = Android.App.Launcher;
 
 namespace Eldadex.Tests
 {
@@ -156,10 +155,7 @@ namespace Eldadex.Tests
             var home = SignIn("1");
             Assert.True(File.Exists(SavedSignIn));
             ClickImage(home, "log.png");
-            var until = DateTime.UtcNow.AddSeconds(20);
-            while (Launcher.IsRunning && DateTime.UtcNow < until)
-                System.Threading.Thread.Sleep(50);
-            Assert.False(Launcher.IsRunning);
+            WaitEnded();
             Assert.Contains("alert \"Alert\": You have been logged out [Ok]", Seen);
             Assert.Equal("app ended", Seen.Last());
             Assert.False(File.Exists(SavedSignIn));

@@ -4,7 +4,6 @@ using System.Linq;
 using Eldadex.Model;
 using Xamarin.Forms;
 using Xunit;
-using Launcher = Android.App.Launcher;
 
 namespace Eldadex.Tests
 {
@@ -38,10 +37,7 @@ namespace Eldadex.Tests
             Tap(Item("12"));
             WaitSeen("share sheet \"Eldadex\": Hi,looking for perfect partner");
             Tap(Item("13"));
-            var until = DateTime.UtcNow.AddSeconds(20);
-            while (Launcher.IsRunning && DateTime.UtcNow < until)
-                System.Threading.Thread.Sleep(50);
-            Assert.False(Launcher.IsRunning);
+            WaitEnded();
             Assert.False(File.Exists(SavedSignIn));
         }
 

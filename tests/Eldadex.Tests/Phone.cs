@@ -169,6 +169,14 @@ namespace Eldadex.Tests
             }
         }
 
+        protected static void WaitEnded()
+        {
+            var until = DateTime.UtcNow.AddSeconds(20);
+            while (Launcher.IsRunning && DateTime.UtcNow < until)
+                Thread.Sleep(50);
+            Assert.False(Launcher.IsRunning, "the app did not end");
+        }
+
         protected void WaitSeen(string text) => WaitFor(() => Seen.Any(s => s.Contains(text)), "\"" + text + "\"");
 
         /// <summary>The page in view: the top modal page, or the main page's shown page.</summary>
