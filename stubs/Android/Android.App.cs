@@ -18,7 +18,9 @@ namespace Android.Content
 
         public object GetSystemService(string name)
         {
-            return name == NotificationService ? (object)App.Application.Notifications : App.Application.Alarms;
+            if (name == NotificationService)
+                return App.Application.Notifications;
+            return name == AlarmService ? App.Application.Alarms : null;
         }
 
         public Drawable GetDrawable(int id)
