@@ -100,6 +100,7 @@ namespace Eldadex
             var ownEntry = (await firebase
                 .Child("requests")
                 .OnceAsync<requests>()).Where(a => a.Object.userid == App.id).FirstOrDefault();
+
             if (ownEntry == null)
             {
                 await firebase.Child("requests").PostAsync(JsonConvert.SerializeObject(new requests() { userid = App.id, idList = "", accpetedList = acceptedlist.id + ",", rejectedList = "" }));
