@@ -49,7 +49,7 @@ public class MasterViewModel
                 break;
 
             case "5":
-                navPage.PushAsync(new upload());
+                navPage.Navigation.PushModalAsync(new upload());
                 break;
 
             case "6":
@@ -82,7 +82,7 @@ public class MasterViewModel
                 break;
 
             case "8":
-                navPage.PushAsync(new contact(ty.fullname, ty.contact1, ty.mailid));
+                navPage.Navigation.PushModalAsync(new contact(ty.fullname, ty.contact1, ty.mailid));
                 break;
 
             case "9":

@@ -10,14 +10,6 @@ namespace Eldadex.Tests
     /// <summary>The home dashboard's own jobs: biodata, my profile, contact, the web pages, maker, share, log out, ads.</summary>
     public class HomeTests : Phone
     {
-        static string PickFile(string name, string text)
-        {
-            var path = Path.Combine(Work, name);
-            File.WriteAllText(path, text);
-            Environment.SetEnvironmentVariable("PICK_FILE", path);
-            return path;
-        }
-
         [Fact]
         public void UploadBiodataStoresTheFileAndItsUrl()
         {

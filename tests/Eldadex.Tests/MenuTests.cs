@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using Eldadex.Model;
 using Xamarin.Forms;
 using Xunit;
@@ -31,8 +32,24 @@ namespace Eldadex.Tests
                 Run(() => main.IsPresented = true);
                 Tap(Item(number));
                 WaitFor(() => Top.GetType() == page && !main.IsPresented, page.Name);
-                Run(() => ((NavigationPage)main.Detail).PopAsync());
+                if (page == typeof(upload))
+                {
+                    PickFile("menu.png", "biodata from the menu");
+                    ClickImage(Top, "upl.png");
+                    WaitSeen("Biodata uploaded");
+                }
+                else if (page == typeof(contact))
+                {
+                    Type(Top, "ent4", "Sent from the menu");
+                    Click(Top, "Submit");
+                    WaitSeen("Thank you for contacting us");
+                }
+                else
+                    Run(() => ((NavigationPage)main.Detail).PopAsync());
+                WaitPage<profiles>();
             }
+            Assert.Equal("biodata from the menu", new HttpClient().GetStringAsync((string)Db("Users/k1/future1")).Result);
+            Assert.Equal("Sent from the menu", (string)Records("Issues").Single()["issueText"]);
             WaitSeen("alert \"Alert\": User has not uploaded biodata");
             Tap(Item("12"));
             WaitSeen("share sheet \"Eldadex\": Hi,looking for perfect partner");

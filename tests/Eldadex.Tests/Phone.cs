@@ -87,6 +87,15 @@ namespace Eldadex.Tests
             };
         }
 
+        /// <summary>The file the next file picker shows as picked.</summary>
+        protected static string PickFile(string name, string text)
+        {
+            var path = Path.Combine(Work, name);
+            File.WriteAllText(path, text);
+            Environment.SetEnvironmentVariable("PICK_FILE", path);
+            return path;
+        }
+
         protected static void Put(string path, object value)
         {
             var json = value is string text ? text : JsonConvert.SerializeObject(value);
