@@ -324,7 +324,8 @@ namespace Eldadex
 			});
 			await DeletePerson(App.id);
 			await DisplayAlert("Done", "Deleted", "Ok");
-			await Navigation.PopModalAsync();
+			DependencyService.Get<IFileService>().deleteFile();
+			DependencyService.Get<IFileService>().exitApp();
 			Device.BeginInvokeOnMainThread(() =>
 			{
 				pbar1.IsVisible = false;

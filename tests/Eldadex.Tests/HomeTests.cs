@@ -77,9 +77,10 @@ namespace Eldadex.Tests
             Assert.Equal(user.future1, (string)stored["future1"]);
             Assert.Equal("my photo", new HttpClient().GetStringAsync((string)stored["profileUrl"]).Result);
             Click(page, "Delete my profile");
-            WaitSeen("alert \"Done\": Deleted");
-            WaitPage<homePage>();
+            WaitEnded();
+            Assert.Contains("alert \"Done\": Deleted [Ok]", Seen);
             Assert.Null(Db("Users/k1"));
+            Assert.False(File.Exists(SavedSignIn));
         }
 
         [Fact]
