@@ -159,7 +159,7 @@ namespace Eldadex
             
             string newcontent = entriess.Object.rejectedList;
             string newcontent1 = entriess.Object.idList;
-            newcontent = newcontent + acceptedlist.id + ",";
+            newcontent = newcontent + App.id + ",";
             newcontent1 = newcontent1.Replace(App.id + ",", "");
             await firebase
                     .Child("requests")

@@ -57,7 +57,7 @@ namespace Eldadex.Tests
             WaitFor(() => Items<accpeted>(list).Count == 1, "one request left");
             Click(Rows(list)[0], "Reject");
             WaitFor(() => Items<accpeted>(list).Count == 0, "no request left");
-            Assert.Equal("3,", (string)Db("requests/r5/idList"));
+            Assert.Equal(new[] { "3,", "2," }, new[] { (string)Db("requests/r5/idList"), (string)Db("requests/r5/rejectedList") });
 
             OtherPhone();
             home = SignIn("1");
