@@ -23,6 +23,7 @@ namespace Eldadex.Droid
     {
         public override async void OnReceive(Context context, Intent intent)
         {
+            var pendingResult = GoAsync();
             string myContext = intent.Extras.GetString("noti");
 
             NotificationManager notificationManager = (NotificationManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.NotificationService);
@@ -77,6 +78,7 @@ namespace Eldadex.Droid
                     App.PostLog(ex.Message, ex.StackTrace);
                 }
             }
+            pendingResult.Finish();
         }
         public async Task<List<EldadexMessages>> getVendor(string email)
         {

@@ -105,6 +105,20 @@ namespace Android.Content
     public abstract class BroadcastReceiver
     {
         public abstract void OnReceive(Context context, Intent intent);
+
+        /// <summary>Keeps the broadcast open after OnReceive returns, until Finish; this stand-in's process is not
+        /// ended under a receiver, so there is nothing more to hold.</summary>
+        public PendingResult GoAsync()
+        {
+            return new PendingResult();
+        }
+
+        public sealed class PendingResult
+        {
+            public void Finish()
+            {
+            }
+        }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
