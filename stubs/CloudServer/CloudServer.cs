@@ -15,7 +15,8 @@ using Newtonsoft.Json.Linq;
 
 public class CloudServer
 {
-    readonly HttpListener listener = new HttpListener();
+    readonly string prefix;
+    HttpListener listener;
     readonly string dataFile;
     readonly string filesFolder;
     readonly object sync = new object();
@@ -29,7 +30,7 @@ public class CloudServer
         filesFolder = this.dataFile + ".files";
         SmsFile = this.dataFile + ".sms.txt";
         tree = File.Exists(this.dataFile) ? JObject.Parse(File.ReadAllText(this.dataFile)) : new JObject();
-        listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+        prefix = "http://127.0.0.1:" + port + "/";
     }
 
     public string SmsFile { get; }
@@ -44,6 +45,8 @@ public class CloudServer
 
     public void Start()
     {
+        var listener = this.listener = new HttpListener();
+        listener.Prefixes.Add(prefix);
         listener.Start();
         Task.Run(async () =>
         {
@@ -57,9 +60,10 @@ public class CloudServer
         });
     }
 
+    /// <summary>Goes down as a server does: it stops listening and ends the connections it has open.</summary>
     public void Stop()
     {
-        listener.Stop();
+        listener.Close();
     }
 
     /// <summary>The stored JSON at a database path, or null.</summary>
