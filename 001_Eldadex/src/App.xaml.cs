@@ -63,12 +63,18 @@ namespace Eldadex
         }
         public static async void PostLog(string lan,string arra)
         {
-           
+            try
+            {
             var firebase = new FirebaseClient(App.firebaseUrl)
             .Child("Logger");
             Logger update = new Logger() { LogText = lan+"  "+arra };
             var json = JsonConvert.SerializeObject(update);
             await firebase.PostAsync(json);
+            }
+            catch (Exception)
+            {
+                // A log that can't be posted is dropped.
+            }
         }
 
         public async Task<List<Users>> getVendor()

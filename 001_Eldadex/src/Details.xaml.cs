@@ -24,7 +24,16 @@ namespace Eldadex
         {
             base.OnAppearing();
 
-            var alld = await getVendor(ss);
+            List<Users> alld;
+            try
+            {
+                alld = await getVendor(ss);
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Alert", "Error Occured", "Ok");
+                return;
+            }
             if(alld.Count()>0)
             {
                 if (alld[0].profileUrl.Contains("prf"))

@@ -35,6 +35,14 @@ namespace Eldadex
             });
         }
         private ISpeechToText _speechRecongnitionInstance;
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            // Nothing opens over this page, so it disappears only when it closes, and stops listening then.
+            MessagingCenter.Unsubscribe<ISpeechToText, string>(this, "STT");
+            MessagingCenter.Unsubscribe<ISpeechToText>(this, "Final");
+            MessagingCenter.Unsubscribe<IMessageSender, string>(this, "STT");
+        }
         async void SpeechToTextFinalResultRecieved(string args)
         {
             try

@@ -72,15 +72,17 @@ namespace Eldadex
             }
             catch (Exception)
             {
-
-
+                pbar1.IsRunning = false;
+                pbar1.IsVisible = false;
+                await DisplayAlert("Alert", "Error Occured", "Ok");
+                return;
             }
 
             // hide progress bar
             pbar1.IsRunning = false;
             // The spinner is hidden before the alert so it doesn't stay over the message.
             pbar1.IsVisible = false;
-            // This runs after the try block, so it appears however the post ended.
+            // Reached only when the report was posted.
             await DisplayAlert("Success", "Thank you for contacting us,We will get back to you shortly", "Ok");
             //close page
             await Navigation.PopModalAsync();

@@ -34,14 +34,21 @@ namespace Eldadex
                 act1.IsRunning = true;
                 act1.IsVisible = true;
 
-
+                try
+                {
                 var firebase = new FirebaseClient(App.firebaseUrl);
                 var getemail = (await firebase
                     .Child("Users")
                     .OnceAsync<Users>()).Where(a => a.Object.mailid == em);
 
                 var res = getemail.FirstOrDefault();
-
+                if (res == null)
+                {
+                    act1.IsRunning = false;
+                    act1.IsVisible = false;
+                    await DisplayAlert("Alert", "No student exists with this email", "Ok");
+                    return;
+                }
 
                 await firebase
                     .Child("Users")
@@ -68,7 +75,7 @@ namespace Eldadex
                         weight = res.Object.weight,
                         country = res.Object.country,
                         password = ent2.Text,
-                        dateOfCreation = DateTime.Today.Date,
+                        dateOfCreation = res.Object.dateOfCreation,
                         maritalStatus = res.Object.maritalStatus,
                         id = res.Object.id,
                         isActivated = res.Object.isActivated,
@@ -81,7 +88,14 @@ namespace Eldadex
                         relegiousInterest = res.Object.relegiousInterest,
                         language =res.Object.language
                     });
-
+                }
+                catch (Exception)
+                {
+                    act1.IsRunning = false;
+                    act1.IsVisible = false;
+                    await DisplayAlert("Alert", "Error Occured", "Ok");
+                    return;
+                }
 
                 await DisplayAlert("done", "Data Updated..", "Ok");
 

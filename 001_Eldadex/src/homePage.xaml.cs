@@ -23,7 +23,24 @@ namespace Eldadex
             base.OnAppearing();
             pbar1.IsRunning = true;
             pbar1.IsVisible = true;
-           var res = await getVendor();
+            List<Model.Users> res;
+            try
+            {
+                res = await getVendor();
+            }
+            catch (Exception)
+            {
+                pbar1.IsRunning = false;
+                pbar1.IsVisible = false;
+                await DisplayAlert("Alert", "Error Occured", "Ok");
+                return;
+            }
+            if (res.Count() == 0)
+            {
+                pbar1.IsRunning = false;
+                pbar1.IsVisible = false;
+                return;
+            }
             ty= res[0];
             kk = res[0].future1;
             App.name = res[0].fullname;
@@ -83,11 +100,15 @@ namespace Eldadex
         }
         async void con_clicked(System.Object sender, System.EventArgs e)
         {
+            if (ty == null)
+                return;
             await Navigation.PushModalAsync(new contact(ty.fullname,ty.contact1,ty.mailid));
         }
 
         async void pro_clicked(System.Object sender, System.EventArgs e)
         {
+            if (ty == null)
+                return;
             await Navigation.PushModalAsync(new settings(ty));
         }
 
@@ -124,11 +145,15 @@ namespace Eldadex
 
         async void sh_Clicked(System.Object sender, System.EventArgs e)
         {
+            if (ty == null)
+                return;
             await Navigation.PushModalAsync(new shortlisted(ty));
         }
 
         async void match_Clicked(System.Object sender, System.EventArgs e)
         {
+            if (ty == null)
+                return;
             await Navigation.PushModalAsync(new profiles(ty));
         }
 

@@ -32,7 +32,7 @@ namespace Eldadex
                 accpetedList = item.Object.accpetedList,
                 rejectedList = item.Object.rejectedList
                 
-            }).Where(item =>(item.idList.Contains(App.id))).ToList();
+            }).Where(item =>((","+item.idList).Contains(","+App.id+","))).ToList();
         }
         protected override async void OnAppearing()
         {
@@ -72,7 +72,7 @@ namespace Eldadex
             }
             catch (Exception)
             {
-
+                await DisplayAlert("Alert", "Error Occured", "Ok");
             }
             Device.BeginInvokeOnMainThread(() => { pbar1.IsVisible = false; pbar1.IsRunning = false; });
         }
@@ -81,7 +81,8 @@ namespace Eldadex
             Device.BeginInvokeOnMainThread(() => { pbar1.IsVisible = true; pbar1.IsRunning = true; });
             var button = sender as Button;
             accpeted acceptedlist = button.BindingContext as accpeted;
-           
+            try
+            {
             var firebase = new FirebaseClient(App.firebaseUrl);
            
             var entriess = (await firebase
@@ -91,7 +92,7 @@ namespace Eldadex
             string newcontent = entriess.Object.accpetedList;
             string newcontent1 = entriess.Object.idList;
             newcontent = newcontent + App.id + ",";
-            newcontent1 = newcontent1.Replace(App.id + ",", "");
+            newcontent1 = ("," + newcontent1).Replace("," + App.id + ",", ",").Substring(1);
             await firebase
                     .Child("requests")
                     .Child(entriess.Key)
@@ -110,7 +111,7 @@ namespace Eldadex
             string ownAccepted = ownEntry.Object.accpetedList;
             string ownIds = ownEntry.Object.idList;
             ownAccepted = ownAccepted + acceptedlist.id + ",";
-            ownIds = ownIds.Replace(acceptedlist.id + ",", "");
+            ownIds = ("," + ownIds).Replace("," + acceptedlist.id + ",", ",").Substring(1);
             await firebase
                     .Child("requests")
                     .Child(ownEntry.Key)
@@ -132,7 +133,7 @@ namespace Eldadex
                                 fullname = users[0].fullname,
                                 city = users[0].city,
                                 profileUrl = users[0].profileUrl,
-                                status = "Accepted",
+                                status = "Waiting",
                                 age = users[0].age,
                                 id = users[0].id
 
@@ -144,13 +145,20 @@ namespace Eldadex
                 gridView2.ItemsSource = newList;
             Device.BeginInvokeOnMainThread(() => { pbar1.IsVisible = false; pbar1.IsRunning = false; });
             await DisplayAlert("Success", "you can see the accepted profile in My Interests section", "Ok");
+            }
+            catch (Exception)
+            {
+                Device.BeginInvokeOnMainThread(() => { pbar1.IsVisible = false; pbar1.IsRunning = false; });
+                await DisplayAlert("Alert", "Error Occured", "Ok");
+            }
         }
         private async void Button_Clicked1(object sender, EventArgs e)
         {
             Device.BeginInvokeOnMainThread(() => { pbar1.IsVisible = true; pbar1.IsRunning = true; });
             var button = sender as Button;
             accpeted acceptedlist = button.BindingContext as accpeted;
-           
+            try
+            {
             var firebase = new FirebaseClient(App.firebaseUrl);
             
             var entriess = (await firebase
@@ -160,7 +168,7 @@ namespace Eldadex
             string newcontent = entriess.Object.rejectedList;
             string newcontent1 = entriess.Object.idList;
             newcontent = newcontent + App.id + ",";
-            newcontent1 = newcontent1.Replace(App.id + ",", "");
+            newcontent1 = ("," + newcontent1).Replace("," + App.id + ",", ",").Substring(1);
             await firebase
                     .Child("requests")
                     .Child(entriess.Key)
@@ -180,7 +188,8 @@ namespace Eldadex
 
                                 fullname = users[0].fullname,
                                 city = users[0].city,
-                                status = "Accepted",
+                                profileUrl = users[0].profileUrl,
+                                status = "Waiting",
                                 age = users[0].age,
                                 id = users[0].id
 
@@ -191,6 +200,12 @@ namespace Eldadex
 
             gridView2.ItemsSource = newList;
             Device.BeginInvokeOnMainThread(() => { pbar1.IsVisible = false; pbar1.IsRunning = false; });
+            }
+            catch (Exception)
+            {
+                Device.BeginInvokeOnMainThread(() => { pbar1.IsVisible = false; pbar1.IsRunning = false; });
+                await DisplayAlert("Alert", "Error Occured", "Ok");
+            }
         }
         public async Task<List<Users>> getVendor(string id)
         {

@@ -45,6 +45,8 @@ namespace Eldadex
                 this.pbar1.IsRunning = true;
             });
             var newList = new List<accpeted>();
+            try
+            {
             var g = await getVendor1();
             if(g.Count()>0)
             {
@@ -91,6 +93,11 @@ namespace Eldadex
                 }
                 this.gridView2.ItemsSource = newList;
 
+            }
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Alert", "Error Occured", "Ok");
             }
 
             Device.BeginInvokeOnMainThread(() =>
@@ -154,6 +161,8 @@ namespace Eldadex
         private async void Handle_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             var item = e.SelectedItem as accpeted;
+            if (item == null)
+                return;
             if(item.status=="Accepted")
             await Navigation.PushModalAsync(new Details(item));
             else

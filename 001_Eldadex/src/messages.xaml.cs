@@ -43,7 +43,7 @@ namespace Eldadex
                                         country = item.Object.country,
                                         points = item.Object.points,
                                         ch = item.Object.ch
-                                    }).OrderByDescending(i=>i.ch).GroupBy(car => car.senderNumber).Select(g => g.First()).ToList();
+                                    }).Where(item => item.receiverNumber == phone).OrderByDescending(i=>i.ch).GroupBy(car => car.senderNumber).Select(g => g.First()).ToList();
             return tPost.Where(item => item.receiverNumber == phone).ToList();
         }
         public async System.Threading.Tasks.Task<List<Users>> getUsers()

@@ -77,11 +77,11 @@ namespace Eldadex
                 try
                 {
                     var ii = await GetOrders();
-                    var unchecked_ = ii.Where(i => !string.IsNullOrEmpty(i.ch));
+                    var unchecked_ = ii.Where(i => !string.IsNullOrEmpty(i.ch) && i.senderNumber == custPhone);
                     var firebase = new FirebaseClient(App.firebaseUrl);
                     foreach (var i in unchecked_)
                     {
-                        var r = (await firebase.Child("EldadexMessages").OnceAsync<EldadexMessages>()).Where(a => a.Object.date == i.date).FirstOrDefault();
+                        var r = (await firebase.Child("EldadexMessages").OnceAsync<EldadexMessages>()).Where(a => a.Object.date == i.date && a.Object.senderNumber == i.senderNumber && a.Object.receiverNumber == i.receiverNumber && a.Object.message == i.message && !string.IsNullOrEmpty(a.Object.ch)).FirstOrDefault();
                         await firebase.Child("EldadexMessages").Child(r.Key).PutAsync(new EldadexMessages() {date = r.Object.date,category = r.Object.category,ch="",country = r.Object.country,isAvailable = r.Object.isAvailable,message = r.Object.message,receiverNumber = r.Object.receiverNumber,senderName = r.Object.senderName,senderNumber = r.Object.senderNumber,senderUrl = r.Object.senderUrl,points = r.Object.points,receiverName =r.Object.receiverName });
                     }
                     foreach (var bm in ii)
@@ -167,8 +167,16 @@ namespace Eldadex
                     {
                         Device.BeginInvokeOnMainThread(async () =>
                         {
-                            var ix = await GetOrders();
-                            var diff = ix.Where((x) => !ii.Any((y) => y.message == x.message));
+                            List<EldadexMessages> ix;
+                            try
+                            {
+                                ix = await GetOrders();
+                            }
+                            catch (Exception)
+                            {
+                                return;
+                            }
+                            var diff = ix.Where((x) => !ii.Any((y) => y.message == x.message && y.date == x.date && y.senderNumber == x.senderNumber));
                             foreach (var bm in diff)
                             {
                                 if (bm.senderNumber != vendPhone)
@@ -330,7 +338,9 @@ namespace Eldadex
                         });
                         return; 
                     }
-                    var dg = await StoreImages(fileData.GetStream(), fileData.FileName);
+                    string dg;
+                    using (var stream = fileData.GetStream())
+                        dg = await StoreImages(stream, fileData.FileName);
                     filename = fileData.FileName;
                     var img = new Image
                     {
@@ -369,6 +379,7 @@ namespace Eldadex
                         pbar1.IsVisible = false;
                         pbar1.IsRunning = false;
                     });
+                    await DisplayAlert("Alert", "Error Occured", "Ok");
                 }
             }
             else
@@ -381,14 +392,13 @@ namespace Eldadex
         {
             try
             {
-                Random rnd = new Random();
-                int month = rnd.Next(10, 50000);
-                var st = await new FirebaseStorage("chat-files.example").Child(month.ToString()+name).PutAsync(imageStream);
+                string month = Guid.NewGuid().ToString("N");
+                var st = await new FirebaseStorage("chat-files.example").Child(month+name).PutAsync(imageStream);
                 imgurl = st;
             }
             catch (Exception)
             {
-
+                throw;
             }
             return imgurl;
            

@@ -62,7 +62,18 @@ namespace Eldadex
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-            List<Users> vendor = await getVendor();
+            List<Users> vendor;
+            try
+            {
+                vendor = await getVendor();
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Alert", "Error Occured", "Ok");
+                return;
+            }
+            if (vendor.Count() == 0)
+                return;
             if(string.IsNullOrEmpty(vendor[0].fullname))
             {
                 grd1.HeightRequest = 0;

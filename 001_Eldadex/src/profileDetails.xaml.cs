@@ -142,10 +142,12 @@ namespace Eldadex
 		  protected async override void OnAppearing()
         {
             base.OnAppearing();
+            try
+            {
 			var result=await getVendor();
 			if(result.Count>0)
 			{
-				if(result[0].idList.Contains(id))
+				if((","+result[0].idList).Contains(","+id+","))
 				{
                     int1.Source="sh2.png";
 					
@@ -154,12 +156,17 @@ namespace Eldadex
 		    var result1=await getVendor1();
 			if(result1.Count>0)
 			{
-				if(result1[0].idList.Contains(id))
+				if((","+result1[0].idList).Contains(","+id+","))
 				{
                     int2.Source="bh2.png";
 					
 				}
 			}
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Alert", "Error Occured", "Ok");
+            }
         }
 		private async void int1_Clicked (object sender, EventArgs e)
         {
@@ -171,6 +178,8 @@ namespace Eldadex
 
                 var btn=sender as ImageButton;
                 var imgsourc=(FileImageSource)btn.Source;
+                try
+                {
 				var firebase = new FirebaseClient(App.firebaseUrl); 
 				var lst1= (await firebase
                 .Child("inter")
@@ -186,7 +195,7 @@ namespace Eldadex
 				    else
 				    {
 				    	btn.Source="sh1.png";
-				    	s=s.Replace(id+",","");
+				    	s=(","+s).Replace(","+id+",",",").Substring(1);
 				    }
                     await firebase
                     .Child("inter")
@@ -214,9 +223,22 @@ namespace Eldadex
                     pbar1.IsVisible = false;
                     pbar1.IsRunning = false;
                 });
+                }
+                catch (Exception)
+                {
+                    btn.Source = imgsourc;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        pbar1.IsVisible = false;
+                        pbar1.IsRunning = false;
+                    });
+                    await DisplayAlert("Alert", "Error Occured", "Ok");
+                }
         }
 		private async void int2_Clicked (object sender, EventArgs e)
         {
+                var btn=sender as ImageButton;
+                var imgsourc=(FileImageSource)btn.Source;
 			try {
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -224,8 +246,6 @@ namespace Eldadex
                     pbar1.IsRunning = true;
                 });
 
-                var btn=sender as ImageButton;
-                var imgsourc=(FileImageSource)btn.Source;
 				
 				var firebase = new FirebaseClient(App.firebaseUrl); 
 				var lst1= (await firebase
@@ -256,7 +276,7 @@ namespace Eldadex
 				    else
 				    {
 				    	btn.Source="bh1.png";
-				    	s=s.Replace(id+",","");
+				    	s=(","+s).Replace(","+id+",",",").Substring(1);
 
 						string msg1=HttpUtility.UrlEncode("HI "+name+" Hope you are having woderful day,This is to inform you that - "+App.name+" has cancelled the invite in Eldadex App,Please ignore previous message for invite");
                                                    var values = new NameValueCollection
@@ -319,7 +339,13 @@ namespace Eldadex
            }
 			catch(Exception)
 			{
-               
+                btn.Source = imgsourc;
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    pbar1.IsVisible = false;
+                    pbar1.IsRunning = false;
+                });
+                await DisplayAlert("Alert", "Error Occured", "Ok");
 			}
         }
 	}

@@ -67,8 +67,17 @@ namespace Eldadex
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-            var objData = await getVendor();
-            var biododata = objData[0].future1;
+            List<Users> objData;
+            try
+            {
+                objData = await getVendor();
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Alert", "Error Occured", "Ok");
+                return;
+            }
+            var biododata = objData.Count() > 0 ? objData[0].future1 : "";
             if (string.IsNullOrEmpty(biododata))
                 await DisplayAlert("Alert", "User has not uploaded biodata", "Ok");
             else if (biododata.Contains(".png") || biododata.Contains(".jpg") || biododata.Contains(".jpeg"))

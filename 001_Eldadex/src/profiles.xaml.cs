@@ -108,7 +108,7 @@ namespace Eldadex
                                 }
                             }
                             ////Age
-                            if (!string.IsNullOrEmpty(jkl[1]))
+                            if (!string.IsNullOrEmpty(jkl[1]) && jkl[1] != "18-79")
                             {
                                 var ag = jkl[1].Split('-');
                                 List<Users> items = await getVendorbyage(ag[1], ag[0]);
@@ -200,6 +200,7 @@ namespace Eldadex
                 {
                     pbar1.IsRunning = false;
                     pbar1.IsVisible = false;
+                    await DisplayAlert("Alert", "Error Occured", "Ok");
                 }
 
 
@@ -218,7 +219,7 @@ namespace Eldadex
                         {
                             prodList.Clear();
                         }
-                        var list = await getVendor();
+                        var list = await getVendorbySearch(msg);
 
                         prodList = new ObservableCollection<Users>(list);
 
@@ -232,6 +233,7 @@ namespace Eldadex
                 {
                     pbar1.IsRunning = false;
                     pbar1.IsVisible = false;
+                    await DisplayAlert("Alert", "Error Occured", "Ok");
                 }
             });
         }
@@ -477,9 +479,9 @@ namespace Eldadex
                       createdby = item.Object.createdby,
                       language = item.Object.language,
                       relegiousInterest = item.Object.relegiousInterest
-                    }).Where(i => i.id != App.id && i.gender != st.gender && i.age != null && 
-                    (Convert.ToInt32(i.age.ToLower()) >= Convert.ToInt32(lower)
-                    && Convert.ToInt32(i.age.ToLower()) <= Convert.ToInt32(upper))).ToList();
+                    }).Where(i => i.id != App.id && i.gender != st.gender && int.TryParse(i.age, out int age) && 
+                    (age >= Convert.ToInt32(lower)
+                    && age <= Convert.ToInt32(upper))).ToList();
         }
         public async Task<List<Users>> getVendorbyMarital(string args)
          {
@@ -519,7 +521,7 @@ namespace Eldadex
                       createdby = item.Object.createdby,
                       language = item.Object.language,
                       relegiousInterest = item.Object.relegiousInterest
-                    }).Where(i => i.id != App.id && i.gender != st.gender && i.maritalStatus.ToLower() == args.ToLower()).ToList();
+                    }).Where(i => i.id != App.id && i.gender != st.gender && i.maritalStatus != null && i.maritalStatus.ToLower() == args.ToLower()).ToList();
         }
         public async Task<List<Users>> getVendorbySearch(string searchTerm)
         {
@@ -561,7 +563,7 @@ namespace Eldadex
               createdby = item.Object.createdby,
               language = item.Object.language,
               relegiousInterest = item.Object.relegiousInterest
-            }).Where(i => i.id != App.id && ((i.state.ToLower() == searchTerm.ToLower() || i.city.ToLower() == searchTerm.ToLower() || i.age == searchTerm.ToLower() 
+            }).Where(i => i.id != App.id && ((i.state?.ToLower() == searchTerm.ToLower() || i.city?.ToLower() == searchTerm.ToLower() || i.age == searchTerm.ToLower() 
             || i.age == searchTerm.ToLower()  || i.country == searchTerm.ToLower() || i.future1 == searchTerm.ToLower() || i.future2 == searchTerm.ToLower() 
             || i.maritalStatus == searchTerm.ToLower() || i.fullname == searchTerm.ToLower() || i.job == searchTerm.ToLower() 
             || i.qualification == searchTerm.ToLower() || i.language == searchTerm.ToLower() || i.salary == searchTerm.ToLower()
@@ -673,7 +675,18 @@ namespace Eldadex
             {
                 pbar1.IsRunning = true;
                 pbar1.IsVisible = true;
-                var list = await getVendor();
+                List<Users> list;
+                try
+                {
+                    list = await getVendor();
+                }
+                catch (Exception)
+                {
+                    pbar1.IsRunning = false;
+                    pbar1.IsVisible = false;
+                    await DisplayAlert("Alert", "Error Occured", "Ok");
+                    return;
+                }
 
                 prodList = new ObservableCollection<Users>(list);
 

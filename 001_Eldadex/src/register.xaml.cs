@@ -2,6 +2,7 @@ using Firebase.Database;
 using Eldadex.Model;
 using Newtonsoft.Json;
 using System;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -54,7 +55,12 @@ namespace Eldadex
 FirebaseClient firebaseClient = new FirebaseClient(App.firebaseUrl);
 
                 Random rd = new Random();
+                try
+                {
+                var taken = (await firebaseClient.Child("Users").OnceAsync<Users>()).Select(user => user.Object.id).ToList();
                 int id = rd.Next(1000, 500000);
+                while (taken.Contains(id.ToString()))
+                    id = rd.Next(1000, 500000);
                 var response = await firebaseClient.Child("Users").PostAsync(JsonConvert.SerializeObject(new Users()
                 { fullname = ent1.Text, contact1 = ent2.Text, contact2 = ent3.Text, mailid = ent4.Text, city = ent5.Text, state = ent6.Text,
                     pincode = ent7.Text, gender = picker.SelectedItem.ToString(), job = ent8.Text, qualification = ent81.Text, salary = ent9.Text,
@@ -64,6 +70,14 @@ FirebaseClient firebaseClient = new FirebaseClient(App.firebaseUrl);
                     relegiousInterest= picker7.SelectedItem.ToString()
 
                 }));
+                }
+                catch (Exception)
+                {
+                    pbar1.IsRunning = false;
+                    pbar1.IsVisible = false;
+                    await DisplayAlert("Alert", "Error Occured", "Ok");
+                    return;
+                }
 
             }
 

@@ -149,7 +149,7 @@ namespace Eldadex
 			{
 				ent12.Text = ct.weight;
 			}
-			if (ct.profileUrl.Contains("prf"))
+			if (string.IsNullOrEmpty(ct.profileUrl) || ct.profileUrl.Contains("prf"))
 			{
 				if (ct.gender == "Male")
 				{
@@ -165,6 +165,7 @@ namespace Eldadex
 			else
 			{
 				img1.Source = ct.profileUrl;
+				imgurl = ct.profileUrl;
 			}
 			if (string.IsNullOrEmpty(ct.language))
 			{
@@ -265,6 +266,8 @@ namespace Eldadex
 				{
 					imh = imgurl;
 				}
+				try
+				{
 				FirebaseClient firebase = new FirebaseClient(App.firebaseUrl);
 				var fire = (await firebase
 				  .Child("Users")
@@ -293,7 +296,7 @@ namespace Eldadex
 					weight = ent12.Text,
 					country = contEnt.Text,
 					password = fire.Object.password,
-					dateOfCreation = DateTime.Today.Date,
+					dateOfCreation = fire.Object.dateOfCreation,
 					maritalStatus = fire.Object.maritalStatus,
 					id = fire.Object.id,
 					isActivated = "true",
@@ -306,6 +309,14 @@ namespace Eldadex
 					language = languageEnt.Text,
 					relegiousInterest = picker7.SelectedItem.ToString()
 				});
+				}
+				catch (Exception)
+				{
+					pbar1.IsRunning = false;
+					pbar1.IsVisible = false;
+					await DisplayAlert("Alert", "Error Occured", "Ok");
+					return;
+				}
 
 
 			}
@@ -322,7 +333,20 @@ namespace Eldadex
 				pbar1.IsVisible = true;
 				pbar1.IsRunning = true;
 			});
-			await DeletePerson(App.id);
+			try
+			{
+				await DeletePerson(App.id);
+			}
+			catch (Exception)
+			{
+				Device.BeginInvokeOnMainThread(() =>
+				{
+					pbar1.IsVisible = false;
+					pbar1.IsRunning = false;
+				});
+				await DisplayAlert("Alert", "Error Occured", "Ok");
+				return;
+			}
 			await DisplayAlert("Done", "Deleted", "Ok");
 			DependencyService.Get<IFileService>().deleteFile();
 			DependencyService.Get<IFileService>().exitApp();
@@ -353,9 +377,17 @@ namespace Eldadex
 			var fil = await CrossFilePicker.Current.PickFile();
 			if (fil != null)
 			{
-				await StoreImages(fil.GetStream());
-				img1.Source = ImageSource.FromStream(() => { return fil.GetStream(); });
-				await DisplayAlert("done", "Uploaded the image,Click update to update profile pic", "Ok");
+				try
+				{
+					using (var stream = fil.GetStream())
+						await StoreImages(stream);
+					img1.Source = ImageSource.FromStream(() => { return fil.GetStream(); });
+					await DisplayAlert("done", "Uploaded the image,Click update to update profile pic", "Ok");
+				}
+				catch (Exception)
+				{
+					await DisplayAlert("Alert", "Error Occured", "Ok");
+				}
 			}
 			Device.BeginInvokeOnMainThread(() =>
 			{
@@ -396,6 +428,7 @@ namespace Eldadex
 					pbar11.IsVisible = false;
 					pbar11.IsRunning = false;
 				});
+				throw;
 			}
 			return imgurl;
 		}

@@ -42,6 +42,8 @@ namespace Eldadex
                 pbar1.IsRunning = true;
             });
             List<Users> newList = new List<Users>();
+            try
+            {
             var g = await getVendor1();
 			if (g.Count() > 0)
 			{
@@ -58,6 +60,11 @@ namespace Eldadex
                     }
                 }
                 gridView2.ItemsSource = newList;
+            }
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Alert", "Error Occured", "Ok");
             }
             Device.BeginInvokeOnMainThread(() =>
             {

@@ -34,7 +34,17 @@ namespace Eldadex
                 FirebaseClient data = new FirebaseClient(App.firebaseUrl);
                 var queryData = data.Child("Issues");
                 var singleObject = JsonConvert.SerializeObject(new Issues() { name = ent2.Text, phone = "", email = ent3.Text, issueText=ent4.Text });
-                await queryData.PostAsync(singleObject);
+                try
+                {
+                    await queryData.PostAsync(singleObject);
+                }
+                catch (Exception)
+                {
+                    pbar1.IsRunning = false;
+                    pbar1.IsVisible = false;
+                    await DisplayAlert("Alert", "Error Occured", "Ok");
+                    return;
+                }
                 pbar1.IsRunning = false;
                 pbar1.IsVisible = false;
                 await DisplayAlert("Success", "Thank you for contacting us,We will get back to you shortly", "Ok");

@@ -45,17 +45,26 @@ namespace Eldadex
             }
            
            
-            var fileUrl =await StoreImages(f.GetStream(), f.FileName);
+            try
+            {
+            string fileUrl;
+            using (var stream = f.GetStream())
+                fileUrl = await StoreImages(stream, f.FileName);
            
             var firebase = new FirebaseClient(App.firebaseUrl);
             var db = (await firebase.Child("Users").OnceAsync<Users>()).Where(user => user.Object.id == App.id).FirstOrDefault();
 
 
             await firebase.Child("Users").Child(db.Key).PutAsync(new Users() { fullname =db.Object.fullname,contact1= db.Object.contact1, contact2 = db.Object.contact2, mailid = db.Object.mailid, city = db.Object.city, state = db.Object.state, pincode = db.Object.pincode, gender = db.Object.gender, job = db.Object.job, qualification = db.Object.qualification, salary = db.Object.salary, future1 = fileUrl, future2 = db.Object.future2, dob =db.Object.dob,age=db.Object.age, physicalStatus = db.Object.physicalStatus, height = db.Object.height, weight = db.Object.weight, 
-                country = db.Object.country, password = db.Object.password, dateOfCreation = DateTime.Today.Date, maritalStatus = db.Object.maritalStatus,id=db.Object.id,
+                country = db.Object.country, password = db.Object.password, dateOfCreation = db.Object.dateOfCreation, maritalStatus = db.Object.maritalStatus,id=db.Object.id,
                 isActivated=db.Object.isActivated,profileUrl=db.Object.profileUrl,aboutMypartner=db.Object.aboutMypartner,aboutmyself=db.Object.aboutmyself,bornOrReverted=db.Object.bornOrReverted,mathFollowed=db.Object.mathFollowed,createdby=db.Object.createdby,language=db.Object.language,relegiousInterest=db.Object.relegiousInterest});
             await DisplayAlert("done", "Biodata uploaded ,go to View Biodata section to view your biodata", "Ok");
             await Navigation.PopModalAsync();
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("Alert", "Error Occured", "Ok");
+            }
             Device.BeginInvokeOnMainThread(() =>
             {
                 pbar1.IsVisible = false;
@@ -67,20 +76,21 @@ namespace Eldadex
 
             try
             {
-                Random r = new Random();
-                string d = "";
+                string r = Guid.NewGuid().ToString("N");
+                name = name.ToLower();
+                string d = r + Path.GetExtension(name);
                 if (name.Contains(".png") || name.Contains(".jpg") || name.Contains(".jpeg"))
                 {
-                    d = r.Next(100, 10000).ToString() + ".jpg";
+                    d = r + ".jpg";
                 }
               
                   if(name.Contains(".pdf"))
                 {
-                    d = r.Next(100, 10000).ToString() + ".pdf";
+                    d = r + ".pdf";
                 }
                 if (name.Contains(".doc"))
                 {
-                    d = r.Next(100, 10000).ToString() + ".doc";
+                    d = r + ".doc";
                 }
 
 
@@ -97,7 +107,7 @@ namespace Eldadex
             }
             catch (Exception)
             {
-                
+                throw;
             }
             return imgurl;
         }

@@ -64,9 +64,20 @@ namespace Eldadex
 		protected async override void OnAppearing()
         {
             base.OnAppearing();
-			var utype = await getVendor();
+			List<Model.Users> utype;
+			try
+			{
+				utype = await getVendor();
+			}
+			catch (Exception)
+			{
+				await DisplayAlert("Alert", "Error Occured", "Ok");
+				return;
+			}
+			if (utype.Count() == 0)
+				return;
 			txt1.Text = utype[0].fullname;
-			if (utype[0].profileUrl.Contains("prf"))
+			if (string.IsNullOrEmpty(utype[0].profileUrl) || utype[0].profileUrl.Contains("prf"))
 			{
 				if(utype[0].gender== "Male")
                 {

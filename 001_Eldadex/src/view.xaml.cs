@@ -34,9 +34,8 @@ namespace Eldadex
             {
                 web1.IsVisible = true;
                 img1.IsVisible = false;
-                // kk is appended unencoded, so query characters in it become part of the viewer's
-                // own query string.
-                web1.Source = new Uri("https://docs.google.com/gview?embedded=true&url=" + kk);
+                // kk is escaped, so query characters in it stay part of the document's address.
+                web1.Source = new Uri("https://docs.google.com/gview?embedded=true&url=" + Uri.EscapeDataString(kk));
             }
            
         }

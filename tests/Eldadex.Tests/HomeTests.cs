@@ -13,14 +13,20 @@ namespace Eldadex.Tests
         [Fact]
         public void UploadBiodataStoresTheFileAndItsUrl()
         {
-            Seed(User("1", "Arif", "Male"));
+            var user = User("1", "Arif", "Male");
+            user.future1 = "http://127.0.0.1:1/v0/b/bucket/o/old.pdf?alt=media";
+            user.dateOfCreation = new DateTime(2020, 1, 2);
+            Seed(user);
             var home = SignIn("1");
             ClickImage(home, "rt6.png");
             var page = WaitPage<upload>();
             ClickImage(page, "upl.png");
             WaitFor(() => !Run(() => Named<ActivityIndicator>(page, "pbar1").IsRunning), "the cancelled pick");
             Assert.Same(page, Top);
-            PickFile("mybiodata.png", "biodata picture");
+            PickFile("MyBiodata.PNG", "biodata picture");
+            StorageFails(() => ClickImage(page, "upl.png"));
+            Assert.Same(page, Top);
+            Assert.Equal(user.future1, (string)Db("Users/k1/future1"));
             ClickImage(page, "upl.png");
             WaitSeen("Biodata uploaded");
             WaitPage<homePage>();
@@ -28,6 +34,7 @@ namespace Eldadex.Tests
             Assert.Contains("YOUR_FIREBASE_PROJECT.appspot.com", url);
             Assert.EndsWith(".jpg", new Uri(url).AbsolutePath);
             Assert.Equal("biodata picture", new HttpClient().GetStringAsync(url).Result);
+            Assert.Equal(user.dateOfCreation, (DateTime)Db("Users/k1/dateOfCreation"));
         }
 
         [Theory]
@@ -58,6 +65,8 @@ namespace Eldadex.Tests
         {
             var user = User("1", "Arif", "Male");
             user.future1 = "http://127.0.0.1:1/v0/b/bucket/o/12.pdf?alt=media";
+            user.profileUrl = "http://127.0.0.1:1/v0/b/bucket/o/me.jpg?alt=media";
+            user.dateOfCreation = new DateTime(2020, 1, 2);
             Seed(user);
             var home = SignIn("1");
             ClickImage(home, "rt7.png");
@@ -67,15 +76,22 @@ namespace Eldadex.Tests
             Click(page, "Update");
             WaitSeen("Please enter all mandatory fields");
             Type(page, "ent1", "Arif Khan");
-            PickFile("me.png", "my photo");
-            Tap(Named<Image>(page, "img1"));
-            WaitSeen("Uploaded the image");
+            Offline(() => Click(page, "Update"));
             Click(page, "Update");
             WaitSeen("successfully updated");
             var stored = Db("Users/k1");
-            Assert.Equal("Arif Khan", (string)stored["fullname"]);
-            Assert.Equal(user.future1, (string)stored["future1"]);
-            Assert.Equal("my photo", new HttpClient().GetStringAsync((string)stored["profileUrl"]).Result);
+            Assert.Equal(new[] { "Arif Khan", user.future1, user.profileUrl }, new[] { "fullname", "future1", "profileUrl" }.Select(f => (string)stored[f]));
+            Assert.Equal(user.dateOfCreation, (DateTime)stored["dateOfCreation"]);
+            PickFile("me.png", "my photo");
+            StorageFails(() => Tap(Named<Image>(page, "img1")));
+            Assert.DoesNotContain(Seen, s => s.Contains("Uploaded the image"));
+            Tap(Named<Image>(page, "img1"));
+            WaitSeen("Uploaded the image");
+            Click(page, "Update");
+            WaitFor(() => Seen.Count(s => s.Contains("successfully updated")) == 2, "the second update");
+            Assert.Equal("my photo", new HttpClient().GetStringAsync((string)Db("Users/k1/profileUrl")).Result);
+            Offline(() => Click(page, "Delete my profile"));
+            Assert.NotNull(Db("Users/k1"));
             Click(page, "Delete my profile");
             WaitEnded();
             Assert.Contains("alert \"Done\": Deleted [Ok]", Seen);
@@ -93,6 +109,8 @@ namespace Eldadex.Tests
             Click(page, "Submit");
             WaitSeen("Please enter all mandatory fields");
             Type(page, "ent4", "The chat is slow");
+            Offline(() => Click(page, "Submit"));
+            Assert.Same(page, Top);
             Click(page, "Submit");
             WaitSeen("Thank you for contacting us");
             WaitPage<homePage>();
@@ -130,6 +148,18 @@ namespace Eldadex.Tests
             WaitFor(() => Named<Label>(preview, "txt1").Text == "Arif", "the preview's name");
             Assert.Equal(new[] { "Pune", "Kerala", "Male" }, Run(() => new[] { "txt2", "txt3", "txt5" }.Select(n => Named<Label>(preview, n).Text).ToArray()));
             Assert.Equal("qw3.png", Source(Named<Image>(preview, "img1")));
+            Back();
+            WaitPage<maker>();
+            Offline(() => Tap(Find<Image>(cells[2])));
+            Back();
+            WaitPage<maker>();
+            Put("Users/k1", "null");
+            Tap(Find<Image>(cells[2]));
+            WaitPage<previewPage>();
+            Back();
+            WaitPage<maker>();
+            Back();
+            WaitFor(() => Top == home && !Named<ActivityIndicator>(home, "pbar1").IsRunning, "the dashboard again");
         }
 
         [Fact]

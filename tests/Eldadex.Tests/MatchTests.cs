@@ -56,8 +56,9 @@ namespace Eldadex.Tests
             Run(() => list.SelectedItem = Items<Users>(list)[1]);
             var details = WaitPage<profileDetails>();
             Assert.Equal(new[] { "Sara", "35 Years", "Kochi" }, Run(() => new[] { "txt1", "txt2", "txtLocation" }.Select(n => Named<Label>(details, n).Text).ToArray()));
-            Back();
+            Offline(Back);
             WaitFor(() => Top == page && !Named<ActivityIndicator>(page, "pbar1").IsRunning, "the matches again");
+            Assert.Equal(new[] { "Asha", "Sara", "Lina" }, Names(page));
             ClickImage(Rows(list)[2], "chat.png");
             var chat = WaitPage<msgMain>();
             Assert.Equal("Lina", Run(() => Named<Label>(chat, "lb1").Text));
@@ -70,6 +71,7 @@ namespace Eldadex.Tests
         [InlineData("Any", 18, 79, "", "", "", "goa", "", "Sara,Lina")]
         [InlineData("Married", 40, 50, "", "", "MSc", "", "", "Sara,Lina")]
         [InlineData("Any", 30, 40, "", "", "", "", "", "Sara")]
+        [InlineData("Any", 18, 79, "", "urdu", "MSc", "", "", "Sara")]
         public void AdvancedSearchFiltersTheMatches(string marital, float lower, float upper, string math, string language, string education, string state, string city, string expected)
         {
             SeedMatches();
@@ -91,41 +93,80 @@ namespace Eldadex.Tests
         }
 
         [Fact]
+        public void AdvancedSearchPassesOverMembersWithoutTheSearchedDetails()
+        {
+            SeedMatches();
+            Put("Users/k6", Woman("6", "Nora", "Kochi", "Goa", "Urdu", "Hanafi", "", null, "MSc"));
+            Launch("1");
+            var page = WaitPage<profiles>();
+            WaitFor(() => Names(page).Length == 4, "the four matches");
+            var search = OpenSearch(page);
+            Run(() =>
+            {
+                Named<Picker>(search, "picker4").SelectedItem = "Divorcee";
+                Named<RangeSlider>(search, "rangeSliderAge").LowerValue = 30;
+                Named<RangeSlider>(search, "rangeSliderAge").UpperValue = 40;
+            });
+            Click(search, "Search Now");
+            WaitFor(() => Top == page && !Named<ActivityIndicator>(page, "pbar1").IsRunning, "the search's results");
+            Assert.Equal(new[] { "Lina", "Sara" }, Names(page));
+        }
+
+        [Fact]
         public void SpeechSearchShowsTheMatchesForWhatWasHeard()
         {
             SeedMatches();
             Launch("1");
             var page = Matches();
-            var search = OpenSearch(page);
-            ClickImage(search, "sp.png");
-            WaitSeen("speech recognizer: nothing heard");
-            Assert.Same(search, Top);
-            Environment.SetEnvironmentVariable("SPEECH_TEXT", "pune");
-            ClickImage(search, "sp.png");
-            WaitSeen("speech recognizer: heard \"pune\"");
-            WaitFor(() => Top == page && Names(page).Length == 3, "the matches");
+            Put("Users/k6", Woman("6", "Nora", "Kochi", null, "Urdu", "Hanafi", "28", "Unmarried", "MSc"));
+            OpenSearch(page);
+            Back();
+            WaitPage<profiles>();
+            var searches = 0;
+            MessagingCenter.Subscribe<object, string>(this, "speechSearch", (sender, heard) => searches++);
+            try
+            {
+                var search = OpenSearch(page);
+                ClickImage(search, "sp.png");
+                WaitSeen("speech recognizer: nothing heard");
+                Assert.Same(search, Top);
+                Environment.SetEnvironmentVariable("SPEECH_TEXT", "pune");
+                ClickImage(search, "sp.png");
+                WaitSeen("speech recognizer: heard \"pune\"");
+                WaitFor(() => Top == page && string.Join(",", Names(page)) == "Asha,Lina", "the matches in Pune");
+                Assert.Equal(1, Run(() => searches));
+            }
+            finally
+            {
+                Run(() => MessagingCenter.Unsubscribe<object, string>(this, "speechSearch"));
+            }
         }
 
         [Fact]
         public void ProfileDetailsShortlistsAndSendsAndCancelsTheInterestRequest()
         {
             SeedMatches();
+            Put("inter/k1", new inter { userid = "1", idList = "12," });
             var home = SignIn("1");
             ClickImage(home, "rt1.png");
             var page = Matches();
             var list = Find<ListView>(page);
-            Run(() => list.SelectedItem = Items<Users>(list)[0]);
+            Offline(() => Run(() => list.SelectedItem = Items<Users>(list)[0]));
             var details = WaitPage<profileDetails>();
             string Icon(string name) => Run(() => ((FileImageSource)Named<ImageButton>(details, name).Source).File);
+            Offline(() => ClickImage(details, Icon("int1")));
+            Offline(() => ClickImage(details, Icon("int2")));
+            Assert.Equal(new[] { "sh1.png", "bh1.png" }, new[] { Icon("int1"), Icon("int2") });
+            Assert.False(Run(() => Named<ActivityIndicator>(details, "pbar1").IsRunning));
             void Toggle(string name, string expected)
             {
                 ClickImage(details, Icon(name));
                 WaitFor(() => Icon(name) == expected && !Named<ActivityIndicator>(details, "pbar1").IsRunning, expected);
             }
             Toggle("int1", "sh2.png");
-            Assert.Equal("2,", (string)Records("inter").Single()["idList"]);
+            Assert.Equal("12,2,", (string)Records("inter").Single()["idList"]);
             Toggle("int1", "sh1.png");
-            Assert.Equal("", (string)Records("inter").Single()["idList"]);
+            Assert.Equal("12,", (string)Records("inter").Single()["idList"]);
             Toggle("int2", "bh2.png");
             var request = Records("requests").Single();
             Assert.Equal(new[] { "1", "2," }, new[] { (string)request["userid"], (string)request["idList"] });
@@ -152,6 +193,9 @@ namespace Eldadex.Tests
             SeedMatches();
             Put("inter/k1", new inter { userid = "1", idList = "2,4," });
             var home = SignIn("1");
+            Offline(() => ClickImage(home, "rt2.png"));
+            Back();
+            WaitFor(() => Top == home && !Named<ActivityIndicator>(home, "pbar1").IsRunning, "the dashboard again");
             ClickImage(home, "rt2.png");
             var page = WaitPage<shortlisted>();
             var list = Find<ListView>(page);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Threading;
 using Eldadex.Model;
 using Xamarin.Forms;
 using Xunit;
@@ -14,12 +15,15 @@ namespace Eldadex.Tests
         [Fact]
         public void SideMenuOpensEachSectionAndLogsOut()
         {
-            Seed(User("1", "Arif", "Male"), User("2", "Asha", "Female"));
+            var arif = User("1", "Arif", "Male");
+            arif.profileUrl = null;
+            Seed(arif, User("2", "Asha", "Female"));
             Launch("1");
             var main = Run(() => (MasterDetailPage)Application.Current.MainPage);
             var menu = Run(() => main.Master);
             NavigationItem Item(string number) => Find<NavigationItem>(menu, i => (string)i.CommandParameter == number);
             WaitFor(() => Item("1").Command != null, "the side menu");
+            Assert.Equal("mprf.png", Source(Named<Image>(menu, "img1")));
             Assert.Equal(14, Run(() => All(menu).OfType<NavigationItem>().Count()));
             var sections = new (string, Type)[]
             {
@@ -51,6 +55,16 @@ namespace Eldadex.Tests
             Assert.Equal("biodata from the menu", new HttpClient().GetStringAsync((string)Db("Users/k1/future1")).Result);
             Assert.Equal("Sent from the menu", (string)Records("Issues").Single()["issueText"]);
             WaitSeen("alert \"Alert\": User has not uploaded biodata");
+            var matches = WaitPage<profiles>();
+            Tap(Item("8"));
+            WaitPage<contact>();
+            Offline(Back);
+            WaitFor(() => Seen.Count(s => s.Contains("Error Occured")) == 2, "the side menu's and the matches' alerts");
+            Tap(Item("8"));
+            WaitPage<contact>();
+            Put("Users/k1", "null");
+            Back();
+            WaitFor(() => Top == matches && !Named<ActivityIndicator>(matches, "pbar1").IsRunning, "the matches again");
             Tap(Item("12"));
             WaitSeen("share sheet \"Eldadex\": Hi,looking for perfect partner");
             Tap(Item("13"));
@@ -63,6 +77,9 @@ namespace Eldadex.Tests
         {
             Seed(User("1", "Arif", "Male"), User("2", "Asha", "Female"));
             Put("EldadexMessages/m1", new EldadexMessages { senderNumber = "2@mail.example", receiverNumber = "1@mail.example", senderName = "Asha", message = "Salaam", ch = "check" });
+            Launch("1");
+            Offline(() => Thread.Sleep(6000), null);
+            Assert.DoesNotContain(Seen, s => s.StartsWith("notification"));
             Launch("1");
             WaitSeen("notification: New Messages : Asha has sent you message,Please open Eldadex app and go to messages section");
         }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Threading;
 using Eldadex.Model;
 using Xamarin.Forms;
 using Xunit;
@@ -31,6 +32,7 @@ namespace Eldadex.Tests
         {
             Put("EldadexMessages", new
             {
+                m0 = Message("2", "3", "Hi Sara", "0", "check"),
                 m1 = Message("2", "1", "Salaam", "1", "check"),
                 m2 = Message("1", "3", "Hello Sara", "2")
             });
@@ -51,7 +53,7 @@ namespace Eldadex.Tests
             Put("EldadexMessages", new
             {
                 m1 = Message("2", "1", "Salaam", "1", "check"),
-                m2 = Message("1", "2", "Wa alaikum", "2"),
+                m2 = Message("1", "2", "Wa alaikum", "2", "check"),
                 m3 = Message("2", "1", "http://127.0.0.1:1/v0/b/chat-files.example/o/7a.png?alt=media", "3", "check"),
                 m4 = Message("3", "1", "Not for this chat", "4", "check")
             });
@@ -65,7 +67,7 @@ namespace Eldadex.Tests
             WaitFor(() => Shown().Length == 3, "the history");
             Assert.Equal(new[] { "Salaam", "Wa alaikum", "image http://127.0.0.1:1/v0/b/chat-files.example/o/7a.png?alt=media" }, Shown());
             WaitFor(() => (string)Db("EldadexMessages/m1/ch") == "" && (string)Db("EldadexMessages/m3/ch") == "", "the read marks");
-            Assert.Equal("check", (string)Db("EldadexMessages/m4/ch"));
+            Assert.Equal(new[] { "check", "check" }, new[] { (string)Db("EldadexMessages/m2/ch"), (string)Db("EldadexMessages/m4/ch") });
 
             Type(chat, "sendText", "How are you?");
             Tap(Find<Image>(chat, i => Source(i) == "sendButton.png"));
@@ -73,9 +75,9 @@ namespace Eldadex.Tests
 
             Tap(Find<Image>(chat, i => Source(i) == "att.png"));
             WaitFor(() => !Named<ActivityIndicator>(chat, "pbar1").IsRunning, "the cancelled pick");
-            var file = Path.Combine(Work, "photo.png");
-            File.WriteAllText(file, "a photo");
-            Environment.SetEnvironmentVariable("PICK_FILE", file);
+            PickFile("photo.png", "a photo");
+            StorageFails(() => Tap(Find<Image>(chat, i => Source(i) == "att.png")));
+            Assert.Equal(2, Records("EldadexMessages").Count(m => (string)m["senderNumber"] == "1@mail.example"));
             Tap(Find<Image>(chat, i => Source(i) == "att.png"));
             WaitFor(() => Records("EldadexMessages").Any(m => ((string)m["message"]).Contains("chat-files.example")
                 && ((string)m["message"]).Contains("photo.png")), "the sent file");
@@ -85,6 +87,9 @@ namespace Eldadex.Tests
 
             Put("EldadexMessages/m9", Message("2", "1", "Fine, thanks", "9", "check"));
             WaitFor(() => Shown().Last() == "Fine, thanks", "the polled message");
+            Offline(() => Thread.Sleep(3500), null);
+            Put("EldadexMessages/m10", Message("2", "1", "Salaam", "10", "check"));
+            WaitFor(() => Shown().Last() == "Salaam", "the same words again");
             Back();
         }
     }

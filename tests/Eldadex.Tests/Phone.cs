@@ -188,6 +188,40 @@ namespace Eldadex.Tests
 
         protected void WaitSeen(string text) => WaitFor(() => Seen.Any(s => s.Contains(text)), "\"" + text + "\"");
 
+        /// <summary>Does the action with the phone cut off from the cloud (the server stopped), and with a text waits
+        /// for the alert that the failed request brings.</summary>
+        protected void Offline(Action action, string alert = "\"Alert\": Error Occured")
+        {
+            var before = Seen.Length;
+            Server.Stop();
+            try
+            {
+                action();
+                if (alert != null)
+                    WaitFor(() => Seen.Skip(before).Any(s => s.Contains(alert)), alert);
+            }
+            finally
+            {
+                Server.Start();
+            }
+        }
+
+        /// <summary>Does the action with file storage failing while the database still answers, and waits for the alert.</summary>
+        protected void StorageFails(Action action)
+        {
+            var before = Seen.Length;
+            Environment.SetEnvironmentVariable("FIREBASE_STORAGE_URL", Url + "gone");
+            try
+            {
+                action();
+                WaitFor(() => Seen.Skip(before).Any(s => s.Contains("\"Alert\": Error Occured")), "the error alert");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("FIREBASE_STORAGE_URL", Url.TrimEnd('/'));
+            }
+        }
+
         /// <summary>The page in view: the top modal page, or the main page's shown page.</summary>
         protected static Page Top => Run(() =>
         {

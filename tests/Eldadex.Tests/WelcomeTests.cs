@@ -28,6 +28,9 @@ namespace Eldadex.Tests
             foreach (var (name, text) in new[] { ("ent1", "Nadia"), ("ent2", "9111"), ("ent4", "nadia@mail.example"), ("ent5", "Kochi"), ("ent7", "682001"), ("ent10", "27"), ("ent13", "secret") })
                 Type(page, name, text);
             Run(() => Named<Picker>(page, "picker").SelectedIndex = 1);
+            Offline(() => Click(page, "Create"));
+            Assert.Same(page, Top);
+            Assert.Empty(Records("Users"));
             Click(page, "Create");
             WaitSeen("Congrats your profile have been successfully created");
             WaitPage<MainPage>();
@@ -44,6 +47,10 @@ namespace Eldadex.Tests
             Assert.IsType<MasterDetailPage>(Run(() => Application.Current.MainPage));
             WaitFor(() => Named<Label>(home, "txt1").Text == "Arif" && Source(Named<Image>(home, "img1")) == "mprf.png", "the dashboard's name and photo");
             Assert.Equal("eldadex_978[1[Arif", System.IO.File.ReadAllText(SavedSignIn));
+            ClickImage(home, "rt11.png");
+            WaitPage<privacy>();
+            Offline(Back);
+            Assert.Same(home, Top);
         }
 
         [Theory]
@@ -68,7 +75,9 @@ namespace Eldadex.Tests
         [Fact]
         public void ForgotPasswordStoresTheNewPassword()
         {
-            Seed(User("1", "Arif", "Male"));
+            var user = User("1", "Arif", "Male");
+            user.dateOfCreation = new System.DateTime(2020, 1, 2);
+            Seed(user);
             var sheet = OpenSheet();
             Type(sheet, "phone", "nobody@mail.example");
             Tap(Find<Label>(sheet, l => l.Text == "Forgot Password"));
@@ -81,10 +90,17 @@ namespace Eldadex.Tests
             Click(page, "Submit");
             WaitSeen("Password and confirm password doesnot match");
             Type(page, "ent2", "new1");
+            Offline(() => Click(page, "Submit"));
+            Put("Users/k1", "null");
+            Click(page, "Submit");
+            WaitSeen("alert \"Alert\": No student exists with this email");
+            Assert.Same(page, Top);
+            Seed(user);
             Click(page, "Submit");
             WaitSeen("Data Updated..");
             WaitPage<MainPage>();
             Assert.Equal("new1", (string)Db("Users/k1/password"));
+            Assert.Equal(user.dateOfCreation, (System.DateTime)Db("Users/k1/dateOfCreation"));
         }
 
         [Fact]
@@ -98,6 +114,8 @@ namespace Eldadex.Tests
             Type(page, "ent2", "Nadia");
             Type(page, "ent3", "nadia@mail.example");
             Type(page, "ent4", "Cannot sign up");
+            Offline(() => Click(page, "Submit"));
+            Assert.Same(page, Top);
             Click(page, "Submit");
             WaitSeen("Thank you for contacting us");
             WaitPage<MainPage>();
