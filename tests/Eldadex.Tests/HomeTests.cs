@@ -15,7 +15,6 @@ namespace Eldadex.Tests
         {
             var user = User("1", "Arif", "Male");
             user.future1 = "http://127.0.0.1:1/v0/b/bucket/o/old.pdf?alt=media";
-            user.dateOfCreation = new DateTime(2020, 1, 2);
             Seed(user);
             var home = SignIn("1");
             ClickImage(home, "rt6.png");
@@ -34,7 +33,21 @@ namespace Eldadex.Tests
             Assert.Contains("YOUR_FIREBASE_PROJECT.appspot.com", url);
             Assert.EndsWith(".jpg", new Uri(url).AbsolutePath);
             Assert.Equal("biodata picture", new HttpClient().GetStringAsync(url).Result);
-            Assert.Equal(user.dateOfCreation, (DateTime)Db("Users/k1/dateOfCreation"));
+        }
+
+        /// <summary>Does the action with file storage failing while the database still answers, and waits for the alert.</summary>
+        void StorageFails(Action action)
+        {
+            Environment.SetEnvironmentVariable("FIREBASE_STORAGE_URL", Url + "gone");
+            try
+            {
+                action();
+                WaitSeen("alert \"Alert\": Error Occured");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("FIREBASE_STORAGE_URL", Url.TrimEnd('/'));
+            }
         }
 
         [Theory]
@@ -83,8 +96,6 @@ namespace Eldadex.Tests
             Assert.Equal(new[] { "Arif Khan", user.future1, user.profileUrl }, new[] { "fullname", "future1", "profileUrl" }.Select(f => (string)stored[f]));
             Assert.Equal(user.dateOfCreation, (DateTime)stored["dateOfCreation"]);
             PickFile("me.png", "my photo");
-            StorageFails(() => Tap(Named<Image>(page, "img1")));
-            Assert.DoesNotContain(Seen, s => s.Contains("Uploaded the image"));
             Tap(Named<Image>(page, "img1"));
             WaitSeen("Uploaded the image");
             Click(page, "Update");

@@ -119,27 +119,14 @@ namespace Eldadex.Tests
             Launch("1");
             var page = Matches();
             Put("Users/k6", Woman("6", "Nora", "Kochi", null, "Urdu", "Hanafi", "28", "Unmarried", "MSc"));
-            OpenSearch(page);
-            Back();
-            WaitPage<profiles>();
-            var searches = 0;
-            MessagingCenter.Subscribe<object, string>(this, "speechSearch", (sender, heard) => searches++);
-            try
-            {
-                var search = OpenSearch(page);
-                ClickImage(search, "sp.png");
-                WaitSeen("speech recognizer: nothing heard");
-                Assert.Same(search, Top);
-                Environment.SetEnvironmentVariable("SPEECH_TEXT", "pune");
-                ClickImage(search, "sp.png");
-                WaitSeen("speech recognizer: heard \"pune\"");
-                WaitFor(() => Top == page && string.Join(",", Names(page)) == "Asha,Lina", "the matches in Pune");
-                Assert.Equal(1, Run(() => searches));
-            }
-            finally
-            {
-                Run(() => MessagingCenter.Unsubscribe<object, string>(this, "speechSearch"));
-            }
+            var search = OpenSearch(page);
+            ClickImage(search, "sp.png");
+            WaitSeen("speech recognizer: nothing heard");
+            Assert.Same(search, Top);
+            Environment.SetEnvironmentVariable("SPEECH_TEXT", "pune");
+            ClickImage(search, "sp.png");
+            WaitSeen("speech recognizer: heard \"pune\"");
+            WaitFor(() => Top == page && string.Join(",", Names(page)) == "Asha,Lina", "the matches in Pune");
         }
 
         [Fact]

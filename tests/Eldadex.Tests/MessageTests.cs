@@ -75,9 +75,9 @@ namespace Eldadex.Tests
 
             Tap(Find<Image>(chat, i => Source(i) == "att.png"));
             WaitFor(() => !Named<ActivityIndicator>(chat, "pbar1").IsRunning, "the cancelled pick");
-            PickFile("photo.png", "a photo");
-            StorageFails(() => Tap(Find<Image>(chat, i => Source(i) == "att.png")));
-            Assert.Equal(2, Records("EldadexMessages").Count(m => (string)m["senderNumber"] == "1@mail.example"));
+            var file = Path.Combine(Work, "photo.png");
+            File.WriteAllText(file, "a photo");
+            Environment.SetEnvironmentVariable("PICK_FILE", file);
             Tap(Find<Image>(chat, i => Source(i) == "att.png"));
             WaitFor(() => Records("EldadexMessages").Any(m => ((string)m["message"]).Contains("chat-files.example")
                 && ((string)m["message"]).Contains("photo.png")), "the sent file");

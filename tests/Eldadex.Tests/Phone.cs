@@ -206,22 +206,6 @@ namespace Eldadex.Tests
             }
         }
 
-        /// <summary>Does the action with file storage failing while the database still answers, and waits for the alert.</summary>
-        protected void StorageFails(Action action)
-        {
-            var before = Seen.Length;
-            Environment.SetEnvironmentVariable("FIREBASE_STORAGE_URL", Url + "gone");
-            try
-            {
-                action();
-                WaitFor(() => Seen.Skip(before).Any(s => s.Contains("\"Alert\": Error Occured")), "the error alert");
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("FIREBASE_STORAGE_URL", Url.TrimEnd('/'));
-            }
-        }
-
         /// <summary>The page in view: the top modal page, or the main page's shown page.</summary>
         protected static Page Top => Run(() =>
         {

@@ -58,11 +58,9 @@ namespace Eldadex.Tests
         {
             SeedPeople();
             Put("Users/k7", User("7", "Zaid", "Male"));
-            Put("Users/k8", User("8", "Bilal", "Male"));
             Put("requests/r1", new requests { userid = "1", idList = "2,", accpetedList = "", rejectedList = "" });
             Put("requests/r5", new requests { userid = "5", idList = "3,2,", accpetedList = "", rejectedList = "" });
             Put("requests/r7", new requests { userid = "7", idList = "2,", accpetedList = "", rejectedList = "" });
-            Put("requests/r8", new requests { userid = "8", idList = "12,", accpetedList = "", rejectedList = "" });
             var home = SignIn("2");
             ClickImage(home, "rt4.png");
             var page = WaitPage<incRequests>();

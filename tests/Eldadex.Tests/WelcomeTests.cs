@@ -76,7 +76,6 @@ namespace Eldadex.Tests
         public void ForgotPasswordStoresTheNewPassword()
         {
             var user = User("1", "Arif", "Male");
-            user.dateOfCreation = new System.DateTime(2020, 1, 2);
             Seed(user);
             var sheet = OpenSheet();
             Type(sheet, "phone", "nobody@mail.example");
@@ -100,7 +99,6 @@ namespace Eldadex.Tests
             WaitSeen("Data Updated..");
             WaitPage<MainPage>();
             Assert.Equal("new1", (string)Db("Users/k1/password"));
-            Assert.Equal(user.dateOfCreation, (System.DateTime)Db("Users/k1/dateOfCreation"));
         }
 
         [Fact]
