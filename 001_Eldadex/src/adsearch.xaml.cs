@@ -50,10 +50,10 @@ namespace Eldadex
                 // Empty or null results leave the screen open.
                 if (!string.IsNullOrEmpty(args))
                 {
-                    // The page is popped before sending, so "speechSearch" goes out after this
-                    // modal has closed.
-                    await Navigation.PopModalAsync();
+                    // "speechSearch" goes out before this modal closes, as "pendingOrder" does, so the
+                    // matches page has its search before it appears again.
                     MessagingCenter.Send((object)this, "speechSearch", args);
+                    await Navigation.PopModalAsync();
                 }
             }
             catch (Exception e)

@@ -213,6 +213,7 @@ namespace Eldadex
                 {
                     if (!string.IsNullOrEmpty(msg))
                     {
+                        jklf = msg;
                         pbar1.IsRunning = true;
                         pbar1.IsVisible = true;
                         if (prodList.Count() > 0)

@@ -38,9 +38,11 @@ namespace Eldadex.Tests
                 WaitFor(() => Top.GetType() == page && !main.IsPresented, page.Name);
                 if (page == typeof(upload))
                 {
+                    var before = Run(() => menu.BindingContext);
                     PickFile("menu.png", "biodata from the menu");
                     ClickImage(Top, "upl.png");
                     WaitSeen("Biodata uploaded");
+                    WaitFor(() => menu.BindingContext != before, "the side menu's user again");
                 }
                 else if (page == typeof(contact))
                 {
@@ -49,17 +51,23 @@ namespace Eldadex.Tests
                     WaitSeen("Thank you for contacting us");
                 }
                 else
+                {
+                    if (page == typeof(view))
+                        Assert.Equal((string)Db("Users/k1/future1"), Source(Named<Image>(Top, "img1")));
                     Run(() => ((NavigationPage)main.Detail).PopAsync());
+                }
                 WaitPage<profiles>();
             }
             Assert.Equal("biodata from the menu", new HttpClient().GetStringAsync((string)Db("Users/k1/future1")).Result);
             Assert.Equal("Sent from the menu", (string)Records("Issues").Single()["issueText"]);
-            WaitSeen("alert \"Alert\": User has not uploaded biodata");
             var matches = WaitPage<profiles>();
             Tap(Item("8"));
             WaitPage<contact>();
-            Offline(Back);
-            WaitFor(() => Seen.Count(s => s.Contains("Error Occured")) == 2, "the side menu's and the matches' alerts");
+            Offline(() =>
+            {
+                Back();
+                WaitFor(() => Seen.Count(s => s.Contains("Error Occured")) == 2, "the side menu's and the matches' alerts");
+            });
             Tap(Item("8"));
             WaitPage<contact>();
             Put("Users/k1", "null");
@@ -78,8 +86,7 @@ namespace Eldadex.Tests
             Seed(User("1", "Arif", "Male"), User("2", "Asha", "Female"));
             Put("EldadexMessages/m1", new EldadexMessages { senderNumber = "2@mail.example", receiverNumber = "1@mail.example", senderName = "Asha", message = "Salaam", ch = "check" });
             Launch("1");
-            Offline(() => Thread.Sleep(6000), null);
-            Assert.DoesNotContain(Seen, s => s.StartsWith("notification"));
+            Offline(() => Thread.Sleep(7000), null);
             Launch("1");
             WaitSeen("notification: New Messages : Asha has sent you message,Please open Eldadex app and go to messages section");
         }

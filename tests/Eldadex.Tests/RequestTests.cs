@@ -46,8 +46,9 @@ namespace Eldadex.Tests
             Back();
             WaitFor(() => Top == page && !Named<ActivityIndicator>(page, "pbar1").IsRunning, "my interests again");
             Offline(() => Tap(ViewBiodata()));
+            var shown = Run(() => list.ItemsSource);
             Back();
-            WaitFor(() => Top == page && !Named<ActivityIndicator>(page, "pbar1").IsRunning, "my interests again");
+            WaitFor(() => Top == page && list.ItemsSource != shown, "my interests reloaded");
             Put("Users/k2", "null");
             Tap(ViewBiodata());
             WaitFor(() => Seen.Count(s => s.Contains("User has not uploaded biodata")) == 2, "the gone profile's biodata");
