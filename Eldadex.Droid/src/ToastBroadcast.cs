@@ -35,7 +35,7 @@ namespace Eldadex.Droid
                 try
                 {
                     List<EldadexMessages> Rem;
-                    var rem = await getVendor(myContext);
+                    var rem = await getMessages(myContext);
                     Rem = rem;
 
                     if (Rem.Count() > 0)
@@ -80,7 +80,7 @@ namespace Eldadex.Droid
             }
             pendingResult.Finish();
         }
-        public async Task<List<EldadexMessages>> getVendor(string email)
+        public async Task<List<EldadexMessages>> getMessages(string email)
         {
             var firebase = new FirebaseClient(App.firebaseUrl);
 

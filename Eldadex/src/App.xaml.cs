@@ -29,7 +29,7 @@ namespace Eldadex
                 {
                     try
                     {
-                        var user = await getVendor();
+                        var user = await getUsers();
                         if (user.Count() > 0)
                         {
                             us = user[0];
@@ -77,7 +77,7 @@ namespace Eldadex
             }
         }
 
-        public async Task<List<Users>> getVendor()
+        public async Task<List<Users>> getUsers()
         {
             var firebase = new FirebaseClient(App.firebaseUrl)
             .Child("Users");

@@ -22,7 +22,7 @@ namespace Eldadex
             InitializeComponent();
         }
 
-        public async Task<List<Users>> getVendor()
+        public async Task<List<Users>> getUsers()
         {
             var firebase = new FirebaseClient(App.firebaseUrl);
 
@@ -79,7 +79,7 @@ namespace Eldadex
                     }
                     else
                     {
-                        List<Users> g = await getVendor();
+                        List<Users> g = await getUsers();
                         if (g.Count() > 0)
                         {
                             if (g[0].isActivated == "true")
@@ -159,7 +159,7 @@ namespace Eldadex
                         txt1r.IsVisible = false;
                         txt1r.Text = "";
                     });
-                    List<Users> g = await getVendor();
+                    List<Users> g = await getUsers();
                     if (g.Count() > 0)
                     {
                         txt1r.IsVisible = false;

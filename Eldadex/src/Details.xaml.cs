@@ -27,7 +27,7 @@ namespace Eldadex
             List<Users> alld;
             try
             {
-                alld = await getVendor(ss);
+                alld = await getUsers(ss);
             }
             catch (Exception)
             {
@@ -200,7 +200,7 @@ namespace Eldadex
                 txt8.Text = ps + " ,About myself: " + myself + " ,Our Preferences: " + ourpref;
             }
         }
-        public async Task<List<Users>> getVendor(string id)
+        public async Task<List<Users>> getUsers(string id)
         {
             var firebase = new FirebaseClient(App.firebaseUrl);
             var fbase = await firebase

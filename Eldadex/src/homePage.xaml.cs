@@ -26,7 +26,7 @@ namespace Eldadex
             List<Model.Users> res;
             try
             {
-                res = await getVendor();
+                res = await getUsers();
             }
             catch (Exception)
             {
@@ -52,7 +52,7 @@ namespace Eldadex
 
         
 
-        public async Task<List<Model.Users>> getVendor()
+        public async Task<List<Model.Users>> getUsers()
         {
             return (await new FirebaseClient(App.firebaseUrl).Child("Users").OnceAsync<Model.Users>()).Select(item => new Model.Users
             {

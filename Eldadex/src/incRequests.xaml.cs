@@ -20,7 +20,7 @@ namespace Eldadex
         {
             InitializeComponent();
         }
-        public async Task<List<requests>> getVendor1()
+        public async Task<List<requests>> getRequests()
         {
             var query = await new FirebaseClient(App.firebaseUrl)
                 .Child("requests")
@@ -41,14 +41,14 @@ namespace Eldadex
             try
             {
                 List<accpeted> newList = new List<accpeted>();
-                var data = await getVendor1();
+                var data = await getRequests();
                 if (data.Count > 0)
                 {
                     foreach (requests request in data)
                     {
                         if (!String.IsNullOrEmpty(request.userid))
                         {
-                            List<Users> users = await getVendor(request.userid);
+                            List<Users> users = await getUsers(request.userid);
                             if (users.Count() > 0)
                             {
                                 newList.Add(new accpeted()
@@ -119,12 +119,12 @@ namespace Eldadex
             }
 
             List<accpeted> newList = new List<accpeted>();
-            var data = await getVendor1();
+            var data = await getRequests();
                 foreach (requests request in data)
                 {
                     if (!String.IsNullOrEmpty(request.userid))
                     {
-                        List<Users> users = await getVendor(request.userid);
+                        List<Users> users = await getUsers(request.userid);
                         if (users.Count() > 0)
                         {
                             newList.Add(new accpeted()
@@ -175,12 +175,12 @@ namespace Eldadex
                     .PutAsync(new requests() { userid = entriess.Object.userid, idList = newcontent1, accpetedList = entriess.Object.accpetedList, rejectedList = newcontent });
 
             List<accpeted> newList = new List<accpeted>();
-            var data = await getVendor1();
+            var data = await getRequests();
             foreach (requests request in data)
             {
                 if (!String.IsNullOrEmpty(request.userid))
                 {
-                    List<Users> users = await getVendor(request.userid);
+                    List<Users> users = await getUsers(request.userid);
                         if (users.Count() > 0)
                         {
                             newList.Add(new accpeted()
@@ -207,7 +207,7 @@ namespace Eldadex
                 await DisplayAlert("Alert", "Error Occured", "Ok");
             }
         }
-        public async Task<List<Users>> getVendor(string id)
+        public async Task<List<Users>> getUsers(string id)
         {
             var query = await new FirebaseClient(App.firebaseUrl)
                 .Child("Users")

@@ -19,7 +19,7 @@ namespace Eldadex
 
             InitializeComponent();
         }
-        public async System.Threading.Tasks.Task<List<requests>> getVendor1()
+        public async System.Threading.Tasks.Task<List<requests>> getRequests()
         {
             var firebase = new FirebaseClient(App.firebaseUrl);
 
@@ -47,7 +47,7 @@ namespace Eldadex
             var newList = new List<accpeted>();
             try
             {
-            var g = await getVendor1();
+            var g = await getRequests();
             if(g.Count()>0)
             {
                 var iq = g[0].accpetedList.Split(',');
@@ -56,7 +56,7 @@ namespace Eldadex
                 {
                     if (!string.IsNullOrEmpty(item)&& item!=App.id)
                     {
-                        var s = await getVendor(item);
+                        var s = await getUsers(item);
                         if (s.Count() > 0)
                         {
                             newList.Add(new accpeted()
@@ -75,7 +75,7 @@ namespace Eldadex
                 {
                     if (!string.IsNullOrEmpty(item) && item != App.id)
                     {
-                        var s = await getVendor(item);
+                        var s = await getUsers(item);
                         if (s.Count() > 0)
                         {
                             newList.Add(new accpeted()
@@ -107,7 +107,7 @@ namespace Eldadex
             });
 
         }
-        public async System.Threading.Tasks.Task<List<Users>> getVendor(string id)
+        public async System.Threading.Tasks.Task<List<Users>> getUsers(string id)
         {
             var firebase = new FirebaseClient(App.firebaseUrl);
 

@@ -24,7 +24,7 @@ namespace Eldadex
             vtName = ct.fullname;
             usId = ct.id;
         }
-        public async System.Threading.Tasks.Task<List<EldadexMessages>> getVendor()
+        public async System.Threading.Tasks.Task<List<EldadexMessages>> getMessages()
         {
             var tPost = (await new FirebaseClient
                         (App.firebaseUrl)
@@ -123,7 +123,7 @@ namespace Eldadex
 
 
                         gridView2.SelectedItem = null;
-                        List<EldadexMessages> m = await getVendor();
+                        List<EldadexMessages> m = await getMessages();
                         List<Users> u = (await getUsers()).ToList();
                     if (jk.Count() > 0)
                     {

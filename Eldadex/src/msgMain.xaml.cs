@@ -50,7 +50,7 @@ namespace Eldadex
         string fileURl = "";
         bool pollMessages = false;
 
-        public async Task<List<EldadexMessages>> GetOrders()
+        public async Task<List<EldadexMessages>> GetMessages()
         {
             var firebase = new FirebaseClient(App.firebaseUrl);
             var offers = (await firebase.Child("EldadexMessages").OnceAsync<EldadexMessages>()).Select(item => new EldadexMessages
@@ -76,7 +76,7 @@ namespace Eldadex
             {
                 try
                 {
-                    var ii = await GetOrders();
+                    var ii = await GetMessages();
                     var unchecked_ = ii.Where(i => !string.IsNullOrEmpty(i.ch) && i.senderNumber == custPhone);
                     var firebase = new FirebaseClient(App.firebaseUrl);
                     foreach (var i in unchecked_)
@@ -170,7 +170,7 @@ namespace Eldadex
                             List<EldadexMessages> ix;
                             try
                             {
-                                ix = await GetOrders();
+                                ix = await GetMessages();
                             }
                             catch (Exception)
                             {

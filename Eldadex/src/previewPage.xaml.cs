@@ -18,7 +18,7 @@ namespace Eldadex
             InitializeComponent();
             id = sid;
         }
-        public async System.Threading.Tasks.Task<List<Users>> getVendor()
+        public async System.Threading.Tasks.Task<List<Users>> getUsers()
         {
             var vendor = (await new FirebaseClient(App.firebaseUrl)
                 .Child("Users").OnceAsync<Users>()).Select(item => new Users
@@ -65,7 +65,7 @@ namespace Eldadex
             List<Users> vendor;
             try
             {
-                vendor = await getVendor();
+                vendor = await getUsers();
             }
             catch (Exception)
             {

@@ -113,7 +113,7 @@ namespace Eldadex
 			Lblpref.Text=aboutmypartner;
 			
 		}
-		public async Task<List<inter>> getVendor()
+		public async Task<List<inter>> getInterests()
         { 
              var firebase = new FirebaseClient(App.firebaseUrl);
 			 var lst1= (await firebase
@@ -126,7 +126,7 @@ namespace Eldadex
             }).Where(item=>item.userid==App.id).ToList();
             return lst1;
         }
-		public async Task<List<requests>> getVendor1()
+		public async Task<List<requests>> getRequests()
         { 
              var firebase = new FirebaseClient(App.firebaseUrl);
 			 var lst1= (await firebase
@@ -144,7 +144,7 @@ namespace Eldadex
             base.OnAppearing();
             try
             {
-			var result=await getVendor();
+			var result=await getInterests();
 			if(result.Count>0)
 			{
 				if((","+result[0].idList).Contains(","+id+","))
@@ -153,7 +153,7 @@ namespace Eldadex
 					
 				}
 			}
-		    var result1=await getVendor1();
+		    var result1=await getRequests();
 			if(result1.Count>0)
 			{
 				if((","+result1[0].idList).Contains(","+id+","))

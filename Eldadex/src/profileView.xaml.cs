@@ -20,7 +20,7 @@ namespace Eldadex
             ID = ad.id;
         }
 
-        public async Task<List<Users>> getVendor()
+        public async Task<List<Users>> getUsers()
         {
 
             return (await new FirebaseClient(App.firebaseUrl)
@@ -70,7 +70,7 @@ namespace Eldadex
             List<Users> objData;
             try
             {
-                objData = await getVendor();
+                objData = await getUsers();
             }
             catch (Exception)
             {

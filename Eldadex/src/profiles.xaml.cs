@@ -43,7 +43,7 @@ namespace Eldadex
                         {
                            
                             ////////////city
-                        List<Users>  items = await getVendorbyCity(jkl[6]);
+                        List<Users>  items = await getUsersByCity(jkl[6]);
                         foreach (var x in items)
                         {
                             if (!prodList.Contains(x))
@@ -57,7 +57,7 @@ namespace Eldadex
                                && string.IsNullOrEmpty(jkl[5]) && string.IsNullOrEmpty(jkl[3]) && string.IsNullOrEmpty(jkl[4]))
                         {
                           
-                            List<Users> items = await getVendorbyMath(jkl[2]);
+                            List<Users> items = await getUsersByMath(jkl[2]);
                         foreach (var x in items)
                         {
                             if (!prodList.Contains(x))
@@ -70,7 +70,7 @@ namespace Eldadex
                         && string.IsNullOrEmpty(jkl[5]) && string.IsNullOrEmpty(jkl[2]) && string.IsNullOrEmpty(jkl[4]))
                         {
                            
-                          List<Users> items = await getVendorbyLanguage(jkl[3]);
+                          List<Users> items = await getUsersByLanguage(jkl[3]);
                         foreach (var x in items)
                         {
                             if (!prodList.Contains(x))
@@ -83,7 +83,7 @@ namespace Eldadex
                     && string.IsNullOrEmpty(jkl[3]) && string.IsNullOrEmpty(jkl[2]) && string.IsNullOrEmpty(jkl[4]))
                         {
                           
-                             List<Users> items = await getVendorbyState(jkl[5]);
+                             List<Users> items = await getUsersByState(jkl[5]);
                         foreach (var x in items)
                         {
                             if (!prodList.Contains(x))
@@ -98,7 +98,7 @@ namespace Eldadex
                             ///Marital
                             if (!string.IsNullOrEmpty(jkl[0]))
                             {
-                                List<Users>  items = await getVendorbyMarital(jkl[0]);
+                                List<Users>  items = await getUsersByMarital(jkl[0]);
                                 foreach (var x in items)
                                 {
                                     if (!prodList.Contains(x))
@@ -111,7 +111,7 @@ namespace Eldadex
                             if (!string.IsNullOrEmpty(jkl[1]) && jkl[1] != "18-79")
                             {
                                 var ag = jkl[1].Split('-');
-                                List<Users> items = await getVendorbyage(ag[1], ag[0]);
+                                List<Users> items = await getUsersByAge(ag[1], ag[0]);
                                 foreach (var x in items)
                                 {
                                     if (!prodList.Contains(x))
@@ -124,7 +124,7 @@ namespace Eldadex
 
                             if (!string.IsNullOrEmpty(jkl[2]))
                             {
-                                List<Users>  items = await getVendorbyMath(jkl[2]);
+                                List<Users>  items = await getUsersByMath(jkl[2]);
                                 foreach (var x in items)
                                 {
                                     if (!prodList.Contains(x))
@@ -136,7 +136,7 @@ namespace Eldadex
                             /////language
                             if (!string.IsNullOrEmpty(jkl[3]))
                             {
-                                List<Users>  items = await getVendorbyLanguage(jkl[3]);
+                                List<Users>  items = await getUsersByLanguage(jkl[3]);
                                 foreach (var x in items)
                                 {
                                     if (!prodList.Contains(x))
@@ -150,7 +150,7 @@ namespace Eldadex
 
                             if (!string.IsNullOrEmpty(jkl[4]))
                             {
-                                List<Users>  items = await getVendorbyeducation(jkl[4]);
+                                List<Users>  items = await getUsersByEducation(jkl[4]);
                                 foreach (var x in items)
                                 {
                                     if (!prodList.Contains(x))
@@ -162,7 +162,7 @@ namespace Eldadex
 
                             if (!string.IsNullOrEmpty(jkl[5]))
                             {
-                                List<Users>  items = await getVendorbyState(jkl[5]);
+                                List<Users>  items = await getUsersByState(jkl[5]);
                                 foreach (var x in items)
                                 {
                                     if (!prodList.Contains(x))
@@ -176,7 +176,7 @@ namespace Eldadex
                             if (!string.IsNullOrEmpty(jkl[6]))
                             {
                                
-                                List<Users>  items = await getVendorbyCity(jkl[6]);
+                                List<Users>  items = await getUsersByCity(jkl[6]);
                                     foreach (var x in items)
                                     {
                                         if (!prodList.Contains(x))
@@ -220,7 +220,7 @@ namespace Eldadex
                         {
                             prodList.Clear();
                         }
-                        var list = await getVendorbySearch(msg);
+                        var list = await getUsersBySearch(msg);
 
                         prodList = new ObservableCollection<Users>(list);
 
@@ -239,7 +239,7 @@ namespace Eldadex
             });
         }
 
-        public async Task<List<Users>> getVendorbyCity(string args)
+        public async Task<List<Users>> getUsersByCity(string args)
               {
            return (await new FirebaseClient(App.firebaseUrl)
           .Child("Users")
@@ -279,7 +279,7 @@ namespace Eldadex
               relegiousInterest = item.Object.relegiousInterest
           }).Where(i => i.id != App.id && i.gender != st.gender && i.city != null  && i.city.ToLower() == args.ToLower()).ToList();
         }
-        public async Task<List<Users>> getVendorbyState(string args)
+        public async Task<List<Users>> getUsersByState(string args)
         {
             return (await new FirebaseClient(App.firebaseUrl)
             .Child("Users")
@@ -319,7 +319,7 @@ namespace Eldadex
               relegiousInterest = item.Object.relegiousInterest
             }).Where(i => i.id != App.id && i.gender != st.gender && i.state != null && i.state.ToLower() == args.ToLower()).ToList();
         }
-        public async Task<List<Users>> getVendorbyeducation(string args)
+        public async Task<List<Users>> getUsersByEducation(string args)
         {
             return (await new FirebaseClient(App.firebaseUrl)
                 .Child("Users")
@@ -360,7 +360,7 @@ namespace Eldadex
                 }).Where(i => i.id != App.id && i.gender != st.gender && i.qualification != null && i.qualification.ToLower() == args.ToLower()).ToList();
         }
 
-        public async Task<List<Users>> getVendorbyLanguage(string args)
+        public async Task<List<Users>> getUsersByLanguage(string args)
             {
             return (await new FirebaseClient(App.firebaseUrl)
                     .Child("Users")
@@ -401,7 +401,7 @@ namespace Eldadex
                     }).Where(i => i.id != App.id && i.gender != st.gender && i.language != null && i.language.ToLower() == args.ToLower()).ToList();
         }
 
-         public async Task<List<Users>> getVendorbyMath(string args)
+         public async Task<List<Users>> getUsersByMath(string args)
             {
             return (await new FirebaseClient(App.firebaseUrl)
                     .Child("Users")
@@ -442,7 +442,7 @@ namespace Eldadex
                     }).Where(i => i.id != App.id && i.gender != st.gender && i.mathFollowed != null && i.mathFollowed.ToLower() == args.ToLower()).ToList();
         }
 
-        public async Task<List<Users>> getVendorbyage(string upper, string lower)
+        public async Task<List<Users>> getUsersByAge(string upper, string lower)
                 {
             return (await new FirebaseClient(App.firebaseUrl)
                     .Child("Users")
@@ -484,7 +484,7 @@ namespace Eldadex
                     (age >= Convert.ToInt32(lower)
                     && age <= Convert.ToInt32(upper))).ToList();
         }
-        public async Task<List<Users>> getVendorbyMarital(string args)
+        public async Task<List<Users>> getUsersByMarital(string args)
          {
             return (await new FirebaseClient(App.firebaseUrl)
                     .Child("Users")
@@ -524,7 +524,7 @@ namespace Eldadex
                       relegiousInterest = item.Object.relegiousInterest
                     }).Where(i => i.id != App.id && i.gender != st.gender && i.maritalStatus != null && i.maritalStatus.ToLower() == args.ToLower()).ToList();
         }
-        public async Task<List<Users>> getVendorbySearch(string searchTerm)
+        public async Task<List<Users>> getUsersBySearch(string searchTerm)
         {
          
 
@@ -571,7 +571,7 @@ namespace Eldadex
             || i.bornOrReverted == searchTerm.ToLower()) && i.gender != st.gender))
             .ToList();
         }
-        public async Task<List<Users>> getVendor(string state, string city, string language, string age)
+        public async Task<List<Users>> getUsers(string state, string city, string language, string age)
         {
 
 
@@ -615,7 +615,7 @@ namespace Eldadex
                  && i.gender != st.gender).ToList();
         }
 
-        public async Task<List<Users>> getVendor()
+        public async Task<List<Users>> getUsers()
         {
 
 
@@ -679,7 +679,7 @@ namespace Eldadex
                 List<Users> list;
                 try
                 {
-                    list = await getVendor();
+                    list = await getUsers();
                 }
                 catch (Exception)
                 {

@@ -24,7 +24,7 @@ namespace Eldadex
 			DependencyService.Get<IAdmobInterstitial>().Show("ca-app-pub-XXXXXXXXXXXXXXXX/XXXXXXXXXX");
 			id = ct.id;
 		}
-		public async Task<List<Model.inter>> getVendor1()
+		public async Task<List<Model.inter>> getInterests()
 		{
             return (await new FirebaseClient(App.firebaseUrl).Child("inter")
                  .OnceAsync<Model.inter>()).Select(item => new Model.inter
@@ -44,7 +44,7 @@ namespace Eldadex
             List<Users> newList = new List<Users>();
             try
             {
-            var g = await getVendor1();
+            var g = await getInterests();
 			if (g.Count() > 0)
 			{
 				string[] i = g[0].idList.Split(',');
@@ -52,7 +52,7 @@ namespace Eldadex
                 {
                     if (!string.IsNullOrEmpty(s))
                     {
-                        var x = await getVendor(s);
+                        var x = await getUsers(s);
                         if (x.Count() > 0)
                         {
                             newList.Add(x[0]);
@@ -72,7 +72,7 @@ namespace Eldadex
                 pbar1.IsRunning = false;
             });
         }
-		public async Task<List<Users>> getVendor(String id)
+		public async Task<List<Users>> getUsers(String id)
 		{
             return (await new FirebaseClient(App.firebaseUrl).Child("Users")
                      .OnceAsync<Users>()).Select(item => new Users

@@ -17,7 +17,7 @@ namespace Eldadex
 		{
 			InitializeComponent();
 		}
-		public async Task<List<Eldadex.Model.Users>> getVendor()
+		public async Task<List<Eldadex.Model.Users>> getUsers()
 		{
 			var firebase = new FirebaseClient(App.firebaseUrl);
 			var data = (await firebase
@@ -67,7 +67,7 @@ namespace Eldadex
 			List<Model.Users> utype;
 			try
 			{
-				utype = await getVendor();
+				utype = await getUsers();
 			}
 			catch (Exception)
 			{
