@@ -9,11 +9,11 @@ namespace Eldadex;
 /// </summary>
 public class MasterViewModel
 {
-    Model.Users ty;
+    Model.Users user;
 
-    public MasterViewModel(Model.Users us)
+    public MasterViewModel(Model.Users user)
     {
-        ty = us;
+        this.user = user;
     }
 
     /// <summary>
@@ -33,15 +33,15 @@ public class MasterViewModel
         {
 
             case "1":
-                navPage.PushAsync(new profiles(ty));
+                navPage.PushAsync(new profiles(user));
                 break;
 
             case "2":
-                navPage.PushAsync(new shortlisted(ty));
+                navPage.PushAsync(new shortlisted(user));
                 break;
 
             case "3":
-                navPage.PushAsync(new interested(ty));
+                navPage.PushAsync(new interested(user));
                 break;
 
             case "4":
@@ -54,7 +54,7 @@ public class MasterViewModel
 
             case "6":
                 {
-                    string check = ty.future1;
+                    string check = user.future1;
                     // With no stored value, the viewer gets a single space instead of a file name.
                     if (string.IsNullOrEmpty(check))
                     {
@@ -78,11 +78,11 @@ public class MasterViewModel
                 break;
 
             case "7":
-                navPage.PushAsync(new settings(ty));
+                navPage.PushAsync(new settings(user));
                 break;
 
             case "8":
-                navPage.Navigation.PushModalAsync(new contact(ty.fullname, ty.contact1, ty.mailid));
+                navPage.Navigation.PushModalAsync(new contact(user.fullname, user.contact1, user.mailid));
                 break;
 
             case "9":
@@ -108,7 +108,7 @@ public class MasterViewModel
                 break;
 
             case "14":
-                navPage.PushAsync(new messages(ty));
+                navPage.PushAsync(new messages(user));
                 break;
 
 

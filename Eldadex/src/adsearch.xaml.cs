@@ -50,7 +50,7 @@ namespace Eldadex
                 // Empty or null results leave the screen open.
                 if (!string.IsNullOrEmpty(args))
                 {
-                    // "speechSearch" goes out before this modal closes, as "pendingOrder" does, so the
+                    // "speechSearch" goes out before this modal closes, as "advancedSearch" does, so the
                     // matches page has its search before it appears again.
                     MessagingCenter.Send((object)this, "speechSearch", args);
                     await Navigation.PopModalAsync();
@@ -63,7 +63,7 @@ namespace Eldadex
         }
         async void Button_Clicked(object sender, EventArgs e)
         {
-            string maritalStatus = "";
+            string search = "";
             if (picker4.SelectedItem == null)
             {
                 // Index 4 is "Any" in the XAML item list; reordering the items changes the
@@ -74,9 +74,9 @@ namespace Eldadex
             // Fields are joined with '[' in fixed order: status, age range, ent2 to ent6. Example:
             // "Any[18-79[[[[[" when nothing else is set. The receiver splits on '[', so text
             // containing '[' shifts later fields.
-            maritalStatus = picker4.SelectedItem.ToString() + "[" + rangeSliderAge.LowerValue.ToString() + "-" +
+            search = picker4.SelectedItem.ToString() + "[" + rangeSliderAge.LowerValue.ToString() + "-" +
             rangeSliderAge.UpperValue.ToString() + "[" + ent2.Text + "[" + ent3.Text + "[" + ent4.Text + "[" + ent5.Text + "[" + ent6.Text;
-            MessagingCenter.Send((object)this, "pendingOrder", maritalStatus);
+            MessagingCenter.Send((object)this, "advancedSearch", search);
             await Navigation.PopModalAsync();
         }
         private void ImageButton_Clicked(object sender, EventArgs e)

@@ -12,8 +12,8 @@ namespace Eldadex
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class homePage : ContentPage
 	{
-        Model.Users ty;
-        string kk = "";
+        Model.Users user;
+        string biodata = "";
 		public homePage ()
 		{
 			InitializeComponent();
@@ -41,8 +41,8 @@ namespace Eldadex
                 pbar1.IsVisible = false;
                 return;
             }
-            ty= res[0];
-            kk = res[0].future1;
+            user= res[0];
+            biodata = res[0].future1;
             App.name = res[0].fullname;
             img1.Source = res[0].profileUrl;
             txt1.Text = res[0].fullname;
@@ -100,31 +100,31 @@ namespace Eldadex
         }
         async void con_clicked(System.Object sender, System.EventArgs e)
         {
-            if (ty == null)
+            if (user == null)
                 return;
-            await Navigation.PushModalAsync(new contact(ty.fullname,ty.contact1,ty.mailid));
+            await Navigation.PushModalAsync(new contact(user.fullname,user.contact1,user.mailid));
         }
 
         async void pro_clicked(System.Object sender, System.EventArgs e)
         {
-            if (ty == null)
+            if (user == null)
                 return;
-            await Navigation.PushModalAsync(new settings(ty));
+            await Navigation.PushModalAsync(new settings(user));
         }
 
         async void view_clicked(System.Object sender, System.EventArgs e)
         {
-            if (string.IsNullOrEmpty(kk))
+            if (string.IsNullOrEmpty(biodata))
             {
                 await DisplayAlert("Alert", "User has not uploaded biodata", "Ok");
             }
-            else if (kk.Contains(".png")||kk.Contains(".jpg")||kk.Contains("jpeg"))
+            else if (biodata.Contains(".png")||biodata.Contains(".jpg")||biodata.Contains("jpeg"))
             {
-                await Navigation.PushModalAsync(new view(kk));
+                await Navigation.PushModalAsync(new view(biodata));
             }
             else
             {
-                Device.OpenUri(new System.Uri(kk));
+                Device.OpenUri(new System.Uri(biodata));
             }
         }
 
@@ -140,21 +140,21 @@ namespace Eldadex
 
         async void int_clicked(System.Object sender, System.EventArgs e)
         {
-            await Navigation.PushModalAsync(new interested(ty));
+            await Navigation.PushModalAsync(new interested(user));
         }
 
         async void sh_Clicked(System.Object sender, System.EventArgs e)
         {
-            if (ty == null)
+            if (user == null)
                 return;
-            await Navigation.PushModalAsync(new shortlisted(ty));
+            await Navigation.PushModalAsync(new shortlisted(user));
         }
 
         async void match_Clicked(System.Object sender, System.EventArgs e)
         {
-            if (ty == null)
+            if (user == null)
                 return;
-            await Navigation.PushModalAsync(new profiles(ty));
+            await Navigation.PushModalAsync(new profiles(user));
         }
 
         async void ImageButton_Clicked(System.Object sender, System.EventArgs e)

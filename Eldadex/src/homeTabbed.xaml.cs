@@ -12,13 +12,13 @@ namespace Eldadex {
 		/// <summary>
 		/// Builds the four bottom tabs once, when the page is constructed.
 		/// </summary>
-		public homeTabbed (Users ct) {
+		public homeTabbed (Users user) {
 			InitializeComponent ();
-            // Tabs show in the order added, and all four pages receive the same ct object.
-            Children.Add(new profiles(ct) { IconImageSource = "e1.png", Title = "Home" });
-            Children.Add(new shortlisted(ct) { IconImageSource = "sh1.png", Title = "Shortlisted" });
-            Children.Add(new interested(ct) { IconImageSource = "bh1.png", Title = "Intersted" });
-            Children.Add(new settings(ct) { IconImageSource = "se.png", Title = "Settings" });
+            // Tabs show in the order added, and all four pages receive the same user object.
+            Children.Add(new profiles(user) { IconImageSource = "e1.png", Title = "Home" });
+            Children.Add(new shortlisted(user) { IconImageSource = "sh1.png", Title = "Shortlisted" });
+            Children.Add(new interested(user) { IconImageSource = "bh1.png", Title = "Intersted" });
+            Children.Add(new settings(user) { IconImageSource = "se.png", Title = "Settings" });
         }
     }
 }

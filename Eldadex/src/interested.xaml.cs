@@ -14,7 +14,7 @@ namespace Eldadex
     {
 
 
-        public interested(Users ct)
+        public interested(Users user)
         {
 
             InitializeComponent();

@@ -14,19 +14,18 @@ namespace Eldadex
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class messages : ContentPage
     {
-        Users st;
-        public messages(Users ct)
+        Users user;
+        public messages(Users user)
         {
             InitializeComponent();
-            st = ct;
-            phone = ct.mailid;
-            vtPhone = ct.mailid;
-            vtName = ct.fullname;
-            usId = ct.id;
+            this.user = user;
+            phone = user.mailid;
+            ownNumber = user.mailid;
+            ownName = user.fullname;
         }
         public async System.Threading.Tasks.Task<List<EldadexMessages>> getMessages()
         {
-            var tPost = (await new FirebaseClient
+            var received = (await new FirebaseClient
                         (App.firebaseUrl)
                             .Child("EldadexMessages")
                                 .OnceAsync<EldadexMessages>())
@@ -44,11 +43,11 @@ namespace Eldadex
                                         points = item.Object.points,
                                         ch = item.Object.ch
                                     }).Where(item => item.receiverNumber == phone).OrderByDescending(i=>i.ch).GroupBy(car => car.senderNumber).Select(g => g.First()).ToList();
-            return tPost.Where(item => item.receiverNumber == phone).ToList();
+            return received.Where(item => item.receiverNumber == phone).ToList();
         }
         public async System.Threading.Tasks.Task<List<Users>> getUsers()
         {
-            var tPost = (await new FirebaseClient
+            var users = (await new FirebaseClient
                         (App.firebaseUrl)
                             .Child("Users")
                                 .OnceAsync<Users>())
@@ -80,11 +79,11 @@ namespace Eldadex
                                         password = item.Object.password,
                                         profileUrl = item.Object.profileUrl,
                                     }).ToList();
-            return tPost.Where(item => item.id != App.id && item.gender != st.gender).ToList();
+            return users.Where(item => item.id != App.id && item.gender != user.gender).ToList();
         }
         public async System.Threading.Tasks.Task<List<Users>> getUsersBySearch(string text)
         {
-            var tPost = (await new FirebaseClient
+            var users = (await new FirebaseClient
                         (App.firebaseUrl)
                             .Child("Users")
                                 .OnceAsync<Users>())
@@ -104,7 +103,7 @@ namespace Eldadex
                                         isActivated = item.Object.isActivated,
                                         profileUrl = item.Object.profileUrl
                                     }).ToList();
-            return tPost.Where(item => item.id != App.id && item.gender != st.gender && item.fullname.ToLower().Contains(text.ToLower())).ToList();
+            return users.Where(item => item.id != App.id && item.gender != user.gender && item.fullname.ToLower().Contains(text.ToLower())).ToList();
         }
         protected async override void OnAppearing()
         {
@@ -116,18 +115,18 @@ namespace Eldadex
                     try
                     {
                         gridView2.SelectedItem = null;
-                        if (jk.Count() > 0)
+                        if (conversations.Count() > 0)
                         {
-                            jk.Clear();
+                            conversations.Clear();
                         }
 
 
                         gridView2.SelectedItem = null;
                         List<EldadexMessages> m = await getMessages();
                         List<Users> u = (await getUsers()).ToList();
-                    if (jk.Count() > 0)
+                    if (conversations.Count() > 0)
                     {
-                        jk.Clear();
+                        conversations.Clear();
                     }
                     foreach (var x in m.OrderBy(i=>i.ch))
                         {
@@ -135,7 +134,7 @@ namespace Eldadex
                             {
                             if (x.ch == "check")
                             {
-                                jk.Add(new msgHome()
+                                conversations.Add(new msgHome()
                                 {
                                     chk = "New messages",
                                     country = x.country,
@@ -148,7 +147,7 @@ namespace Eldadex
                                 });
                             }
                             else {
-                                jk.Add(new msgHome()
+                                conversations.Add(new msgHome()
                                 {
                                     chk = "",
                                     country = x.country,
@@ -165,7 +164,7 @@ namespace Eldadex
                             {
                             if (x.ch == "check")
                             {
-                                jk.Add(new msgHome()
+                                conversations.Add(new msgHome()
                                 {
                                     chk = "New messages",
                                     country = x.country,
@@ -179,7 +178,7 @@ namespace Eldadex
                             }
                             else
                             {
-                                jk.Add(new msgHome()
+                                conversations.Add(new msgHome()
                                 {
                                     chk = "",
                                     country = x.country,
@@ -196,11 +195,11 @@ namespace Eldadex
 
                         foreach (Users i in u)
                         {
-                            if (jk.Where(i22 => i22.senderNumber == i.mailid).ToList().Count() == 0)
+                            if (conversations.Where(i22 => i22.senderNumber == i.mailid).ToList().Count() == 0)
                             {
                                 if (string.IsNullOrEmpty(i.profileUrl))
                                 {
-                                    jk.Add(new msgHome()
+                                    conversations.Add(new msgHome()
                                     {
                                         chk = "",
                                         country = i.country,
@@ -214,7 +213,7 @@ namespace Eldadex
                                 }
                                 else
                                 {
-                                    jk.Add(new msgHome()
+                                    conversations.Add(new msgHome()
                                     {
                                         chk = "",
                                         country = i.country,
@@ -230,7 +229,7 @@ namespace Eldadex
 
                         }
 
-                        gridView2.ItemsSource = jk;
+                        gridView2.ItemsSource = conversations;
                     }
                     catch (Exception ex)
                     {
@@ -257,12 +256,12 @@ namespace Eldadex
                 try
                 {
                     List<Users> m = (await getUsersBySearch(ent1.Text)).Take(100).ToList();
-                    ObservableCollection<msgHome> sound = new ObservableCollection<msgHome>();
+                    ObservableCollection<msgHome> results = new ObservableCollection<msgHome>();
                     foreach (var x in m)
                     {
                         if (string.IsNullOrEmpty(x.profileUrl))
                         {
-                            sound.Add(new msgHome()
+                            results.Add(new msgHome()
                             {
                                 date = "",
                                 profileUrl = "prf.png",
@@ -274,7 +273,7 @@ namespace Eldadex
                         }
                         else
                         {
-                            sound.Add(new msgHome()
+                            results.Add(new msgHome()
                             {
                                 date = "",
                                 profileUrl = x.profileUrl,
@@ -285,7 +284,7 @@ namespace Eldadex
                             });
                         }
                     }
-                    gridView2.ItemsSource = sound;
+                    gridView2.ItemsSource = results;
                 }
                 catch (Exception ex)
                 {
@@ -303,18 +302,17 @@ namespace Eldadex
             {
                 msgHome i = e.SelectedItem as msgHome;
                 var po = i.points.Split(' ');
-                await Navigation.PushModalAsync(new msgMain(i.senderNumber, vtPhone, vtName, i.profileUrl, i.senderName, i.profileUrl,po[0],i.category,i.country));
+                await Navigation.PushModalAsync(new msgMain(i.senderNumber, ownNumber, ownName, i.profileUrl, i.senderName, i.profileUrl,po[0],i.category,i.country));
             }
         }
-        string phone = "", vtPhone = "", vtName = "", usId = "";
-        ObservableCollection<msgHome> jk = new ObservableCollection<msgHome>();
+        string phone = "", ownNumber = "", ownName = "";
+        ObservableCollection<msgHome> conversations = new ObservableCollection<msgHome>();
         private void CustomEntry_TextChanged(object sender, TextChangedEventArgs e)
         {
             if (string.IsNullOrEmpty(e.NewTextValue))
             {
-                gridView2.ItemsSource = jk;
+                gridView2.ItemsSource = conversations;
             }
         }
-        string paid = "";
     }
 }

@@ -14,81 +14,81 @@ namespace Eldadex
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class profiles : ContentPage
     {
-        Users st;
-        string jklf = "";
-        ObservableCollection<Users> prodList = new ObservableCollection<Users>();
-        public profiles(Users ct)
+        Users user;
+        string lastSearch = "";
+        ObservableCollection<Users> matches = new ObservableCollection<Users>();
+        public profiles(Users user)
         {
             InitializeComponent();
-            st = ct;
-            MessagingCenter.Subscribe<object, string>(this, "pendingOrder", async (sender1, msg) =>
+            this.user = user;
+            MessagingCenter.Subscribe<object, string>(this, "advancedSearch", async (sender1, msg) =>
             {
 
                 try
                 {
                     if (!string.IsNullOrEmpty(msg))
                     {
-                        jklf = msg;
+                        lastSearch = msg;
                         gridView2.HasUnevenRows = false;
                         pbar1.IsRunning = true;
                         pbar1.IsVisible = true;
-                        var jkl = msg.Split('[');
-                        if (prodList.Count() > 0)
+                        var criteria = msg.Split('[');
+                        if (matches.Count() > 0)
                         {
-                            prodList.Clear();
+                            matches.Clear();
                         }
 
-                        if (jkl[0] == "Any" && jkl[1] == "18-79" && string.IsNullOrEmpty(jkl[2])
-                            && string.IsNullOrEmpty(jkl[5]) && string.IsNullOrEmpty(jkl[3]) && string.IsNullOrEmpty(jkl[4]))
+                        if (criteria[0] == "Any" && criteria[1] == "18-79" && string.IsNullOrEmpty(criteria[2])
+                            && string.IsNullOrEmpty(criteria[5]) && string.IsNullOrEmpty(criteria[3]) && string.IsNullOrEmpty(criteria[4]))
                         {
                            
                             ////////////city
-                        List<Users>  items = await getUsersByCity(jkl[6]);
+                        List<Users>  items = await getUsersByCity(criteria[6]);
                         foreach (var x in items)
                         {
-                            if (!prodList.Contains(x))
+                            if (!matches.Contains(x))
                             {
-                                prodList.Add(x);
+                                matches.Add(x);
                             }
                         }
 
                         }
-                        else if (jkl[0] == "Any" && jkl[1] == "18-79" && string.IsNullOrEmpty(jkl[6])
-                               && string.IsNullOrEmpty(jkl[5]) && string.IsNullOrEmpty(jkl[3]) && string.IsNullOrEmpty(jkl[4]))
+                        else if (criteria[0] == "Any" && criteria[1] == "18-79" && string.IsNullOrEmpty(criteria[6])
+                               && string.IsNullOrEmpty(criteria[5]) && string.IsNullOrEmpty(criteria[3]) && string.IsNullOrEmpty(criteria[4]))
                         {
                           
-                            List<Users> items = await getUsersByMath(jkl[2]);
+                            List<Users> items = await getUsersByMath(criteria[2]);
                         foreach (var x in items)
                         {
-                            if (!prodList.Contains(x))
+                            if (!matches.Contains(x))
                             {
-                                prodList.Add(x);
+                                matches.Add(x);
                             }
                         }
                         }
-                        else if (jkl[0] == "Any" && jkl[1] == "18-79" && string.IsNullOrEmpty(jkl[6])
-                        && string.IsNullOrEmpty(jkl[5]) && string.IsNullOrEmpty(jkl[2]) && string.IsNullOrEmpty(jkl[4]))
+                        else if (criteria[0] == "Any" && criteria[1] == "18-79" && string.IsNullOrEmpty(criteria[6])
+                        && string.IsNullOrEmpty(criteria[5]) && string.IsNullOrEmpty(criteria[2]) && string.IsNullOrEmpty(criteria[4]))
                         {
                            
-                          List<Users> items = await getUsersByLanguage(jkl[3]);
+                          List<Users> items = await getUsersByLanguage(criteria[3]);
                         foreach (var x in items)
                         {
-                            if (!prodList.Contains(x))
+                            if (!matches.Contains(x))
                             {
-                                prodList.Add(x);
+                                matches.Add(x);
                             }
                          }
                     }
-                    else if ( jkl[0] == "Any" && jkl[1] == "18-79" && string.IsNullOrEmpty(jkl[6])
-                    && string.IsNullOrEmpty(jkl[3]) && string.IsNullOrEmpty(jkl[2]) && string.IsNullOrEmpty(jkl[4]))
+                    else if ( criteria[0] == "Any" && criteria[1] == "18-79" && string.IsNullOrEmpty(criteria[6])
+                    && string.IsNullOrEmpty(criteria[3]) && string.IsNullOrEmpty(criteria[2]) && string.IsNullOrEmpty(criteria[4]))
                         {
                           
-                             List<Users> items = await getUsersByState(jkl[5]);
+                             List<Users> items = await getUsersByState(criteria[5]);
                         foreach (var x in items)
                         {
-                            if (!prodList.Contains(x))
+                            if (!matches.Contains(x))
                             {
-                                prodList.Add(x);
+                                matches.Add(x);
                             }
                            }
                     }
@@ -96,92 +96,92 @@ namespace Eldadex
                         else
                         {
                             ///Marital
-                            if (!string.IsNullOrEmpty(jkl[0]))
+                            if (!string.IsNullOrEmpty(criteria[0]))
                             {
-                                List<Users>  items = await getUsersByMarital(jkl[0]);
+                                List<Users>  items = await getUsersByMarital(criteria[0]);
                                 foreach (var x in items)
                                 {
-                                    if (!prodList.Contains(x))
+                                    if (!matches.Contains(x))
                                     {
-                                        prodList.Add(x);
+                                        matches.Add(x);
                                     }
                                 }
                             }
                             ////Age
-                            if (!string.IsNullOrEmpty(jkl[1]) && jkl[1] != "18-79")
+                            if (!string.IsNullOrEmpty(criteria[1]) && criteria[1] != "18-79")
                             {
-                                var ag = jkl[1].Split('-');
+                                var ag = criteria[1].Split('-');
                                 List<Users> items = await getUsersByAge(ag[1], ag[0]);
                                 foreach (var x in items)
                                 {
-                                    if (!prodList.Contains(x))
+                                    if (!matches.Contains(x))
                                     {
-                                        prodList.Add(x);
+                                        matches.Add(x);
                                     }
                                 }
                             }
                             ////math
 
-                            if (!string.IsNullOrEmpty(jkl[2]))
+                            if (!string.IsNullOrEmpty(criteria[2]))
                             {
-                                List<Users>  items = await getUsersByMath(jkl[2]);
+                                List<Users>  items = await getUsersByMath(criteria[2]);
                                 foreach (var x in items)
                                 {
-                                    if (!prodList.Contains(x))
+                                    if (!matches.Contains(x))
                                     {
-                                        prodList.Add(x);
+                                        matches.Add(x);
                                     }
                                 }
                             }
                             /////language
-                            if (!string.IsNullOrEmpty(jkl[3]))
+                            if (!string.IsNullOrEmpty(criteria[3]))
                             {
-                                List<Users>  items = await getUsersByLanguage(jkl[3]);
+                                List<Users>  items = await getUsersByLanguage(criteria[3]);
                                 foreach (var x in items)
                                 {
-                                    if (!prodList.Contains(x))
+                                    if (!matches.Contains(x))
                                     {
-                                        prodList.Add(x);
+                                        matches.Add(x);
                                     }
                                 }
                             }
 
                             ////education
 
-                            if (!string.IsNullOrEmpty(jkl[4]))
+                            if (!string.IsNullOrEmpty(criteria[4]))
                             {
-                                List<Users>  items = await getUsersByEducation(jkl[4]);
+                                List<Users>  items = await getUsersByEducation(criteria[4]);
                                 foreach (var x in items)
                                 {
-                                    if (!prodList.Contains(x))
+                                    if (!matches.Contains(x))
                                     {
-                                        prodList.Add(x);
+                                        matches.Add(x);
                                     }
                                 }
                             }
 
-                            if (!string.IsNullOrEmpty(jkl[5]))
+                            if (!string.IsNullOrEmpty(criteria[5]))
                             {
-                                List<Users>  items = await getUsersByState(jkl[5]);
+                                List<Users>  items = await getUsersByState(criteria[5]);
                                 foreach (var x in items)
                                 {
-                                    if (!prodList.Contains(x))
+                                    if (!matches.Contains(x))
                                     {
-                                        prodList.Add(x);
+                                        matches.Add(x);
                                     }
                                 }
                             }
 
 
-                            if (!string.IsNullOrEmpty(jkl[6]))
+                            if (!string.IsNullOrEmpty(criteria[6]))
                             {
                                
-                                List<Users>  items = await getUsersByCity(jkl[6]);
+                                List<Users>  items = await getUsersByCity(criteria[6]);
                                     foreach (var x in items)
                                     {
-                                        if (!prodList.Contains(x))
+                                        if (!matches.Contains(x))
                                         {
-                                            prodList.Add(x);
+                                            matches.Add(x);
                                         }
                                     }
                                 
@@ -190,7 +190,7 @@ namespace Eldadex
                         }
 
                         gridView2.HasUnevenRows = true;
-                        gridView2.ItemsSource = prodList;
+                        gridView2.ItemsSource = matches;
                         pbar1.IsRunning = false;
                         pbar1.IsVisible = false;
                     }
@@ -213,18 +213,18 @@ namespace Eldadex
                 {
                     if (!string.IsNullOrEmpty(msg))
                     {
-                        jklf = msg;
+                        lastSearch = msg;
                         pbar1.IsRunning = true;
                         pbar1.IsVisible = true;
-                        if (prodList.Count() > 0)
+                        if (matches.Count() > 0)
                         {
-                            prodList.Clear();
+                            matches.Clear();
                         }
                         var list = await getUsersBySearch(msg);
 
-                        prodList = new ObservableCollection<Users>(list);
+                        matches = new ObservableCollection<Users>(list);
 
-                        gridView2.ItemsSource = prodList;
+                        gridView2.ItemsSource = matches;
                         pbar1.IsRunning = false;
                         pbar1.IsVisible = false;
                     }
@@ -277,7 +277,7 @@ namespace Eldadex
               createdby = item.Object.createdby,
               language = item.Object.language,
               relegiousInterest = item.Object.relegiousInterest
-          }).Where(i => i.id != App.id && i.gender != st.gender && i.city != null  && i.city.ToLower() == args.ToLower()).ToList();
+          }).Where(i => i.id != App.id && i.gender != user.gender && i.city != null  && i.city.ToLower() == args.ToLower()).ToList();
         }
         public async Task<List<Users>> getUsersByState(string args)
         {
@@ -317,7 +317,7 @@ namespace Eldadex
               createdby = item.Object.createdby,
               language = item.Object.language,
               relegiousInterest = item.Object.relegiousInterest
-            }).Where(i => i.id != App.id && i.gender != st.gender && i.state != null && i.state.ToLower() == args.ToLower()).ToList();
+            }).Where(i => i.id != App.id && i.gender != user.gender && i.state != null && i.state.ToLower() == args.ToLower()).ToList();
         }
         public async Task<List<Users>> getUsersByEducation(string args)
         {
@@ -357,7 +357,7 @@ namespace Eldadex
                   createdby = item.Object.createdby,
                   language = item.Object.language,
                   relegiousInterest = item.Object.relegiousInterest
-                }).Where(i => i.id != App.id && i.gender != st.gender && i.qualification != null && i.qualification.ToLower() == args.ToLower()).ToList();
+                }).Where(i => i.id != App.id && i.gender != user.gender && i.qualification != null && i.qualification.ToLower() == args.ToLower()).ToList();
         }
 
         public async Task<List<Users>> getUsersByLanguage(string args)
@@ -398,7 +398,7 @@ namespace Eldadex
                       createdby = item.Object.createdby,
                       language = item.Object.language,
                       relegiousInterest = item.Object.relegiousInterest
-                    }).Where(i => i.id != App.id && i.gender != st.gender && i.language != null && i.language.ToLower() == args.ToLower()).ToList();
+                    }).Where(i => i.id != App.id && i.gender != user.gender && i.language != null && i.language.ToLower() == args.ToLower()).ToList();
         }
 
          public async Task<List<Users>> getUsersByMath(string args)
@@ -439,7 +439,7 @@ namespace Eldadex
                       createdby = item.Object.createdby,
                       language = item.Object.language,
                       relegiousInterest = item.Object.relegiousInterest
-                    }).Where(i => i.id != App.id && i.gender != st.gender && i.mathFollowed != null && i.mathFollowed.ToLower() == args.ToLower()).ToList();
+                    }).Where(i => i.id != App.id && i.gender != user.gender && i.mathFollowed != null && i.mathFollowed.ToLower() == args.ToLower()).ToList();
         }
 
         public async Task<List<Users>> getUsersByAge(string upper, string lower)
@@ -480,7 +480,7 @@ namespace Eldadex
                       createdby = item.Object.createdby,
                       language = item.Object.language,
                       relegiousInterest = item.Object.relegiousInterest
-                    }).Where(i => i.id != App.id && i.gender != st.gender && int.TryParse(i.age, out int age) && 
+                    }).Where(i => i.id != App.id && i.gender != user.gender && int.TryParse(i.age, out int age) && 
                     (age >= Convert.ToInt32(lower)
                     && age <= Convert.ToInt32(upper))).ToList();
         }
@@ -522,7 +522,7 @@ namespace Eldadex
                       createdby = item.Object.createdby,
                       language = item.Object.language,
                       relegiousInterest = item.Object.relegiousInterest
-                    }).Where(i => i.id != App.id && i.gender != st.gender && i.maritalStatus != null && i.maritalStatus.ToLower() == args.ToLower()).ToList();
+                    }).Where(i => i.id != App.id && i.gender != user.gender && i.maritalStatus != null && i.maritalStatus.ToLower() == args.ToLower()).ToList();
         }
         public async Task<List<Users>> getUsersBySearch(string searchTerm)
         {
@@ -568,7 +568,7 @@ namespace Eldadex
             || i.age == searchTerm.ToLower()  || i.country == searchTerm.ToLower() || i.future1 == searchTerm.ToLower() || i.future2 == searchTerm.ToLower() 
             || i.maritalStatus == searchTerm.ToLower() || i.fullname == searchTerm.ToLower() || i.job == searchTerm.ToLower() 
             || i.qualification == searchTerm.ToLower() || i.language == searchTerm.ToLower() || i.salary == searchTerm.ToLower()
-            || i.bornOrReverted == searchTerm.ToLower()) && i.gender != st.gender))
+            || i.bornOrReverted == searchTerm.ToLower()) && i.gender != user.gender))
             .ToList();
         }
         public async Task<List<Users>> getUsers(string state, string city, string language, string age)
@@ -612,7 +612,7 @@ namespace Eldadex
                   language = item.Object.language,
                   relegiousInterest = item.Object.relegiousInterest
                 }).Where(i => i.id != App.id && i.state.ToLower() == state.ToLower() && i.city.ToLower() == city.ToLower() && i.age == age 
-                 && i.gender != st.gender).ToList();
+                 && i.gender != user.gender).ToList();
         }
 
         public async Task<List<Users>> getUsers()
@@ -655,7 +655,7 @@ namespace Eldadex
               createdby = item.Object.createdby,
               language = item.Object.language,
               relegiousInterest = item.Object.relegiousInterest
-            }).Where(i => i.id != App.id && i.gender != st.gender).ToList();
+            }).Where(i => i.id != App.id && i.gender != user.gender).ToList();
         }
 
 
@@ -672,7 +672,7 @@ namespace Eldadex
         protected async override void OnAppearing()
         {
             base.OnAppearing();
-            if (string.IsNullOrEmpty(jklf))
+            if (string.IsNullOrEmpty(lastSearch))
             {
                 pbar1.IsRunning = true;
                 pbar1.IsVisible = true;
@@ -689,9 +689,9 @@ namespace Eldadex
                     return;
                 }
 
-                prodList = new ObservableCollection<Users>(list);
+                matches = new ObservableCollection<Users>(list);
 
-                gridView2.ItemsSource = prodList;
+                gridView2.ItemsSource = matches;
                 pbar1.IsRunning = false;
                 pbar1.IsVisible = false;
             }
@@ -706,8 +706,8 @@ namespace Eldadex
 
         async void ImageButton_Clicked_1(object sender, EventArgs e)
         {
-            var sd = (sender as ImageButton).BindingContext as Users;
-            await Navigation.PushModalAsync(new msgMain(sd.mailid,st.mailid,st.fullname,st.profileUrl,sd.fullname,sd.profileUrl,"","",""));
+            var match = (sender as ImageButton).BindingContext as Users;
+            await Navigation.PushModalAsync(new msgMain(match.mailid,user.mailid,user.fullname,user.profileUrl,match.fullname,match.profileUrl,"","",""));
 
         }
     }

@@ -16,142 +16,142 @@ namespace Eldadex
 	public partial class settings : ContentPage
 	{
 		string imgurl = "";
-		public settings(Users ct)
+		public settings(Users user)
 		{
 			InitializeComponent();
 			DependencyService.Get<IAdmobInterstitial>().Show("YOUR_ADMOB_INTERSTITIAL_UNIT_ID");
-			if (string.IsNullOrEmpty(ct.fullname))
+			if (string.IsNullOrEmpty(user.fullname))
 			{
 				ent1.Text = "";
 			}
 			else
 			{
-				ent1.Text = ct.fullname;
+				ent1.Text = user.fullname;
 			}
-			if (string.IsNullOrEmpty(ct.contact1))
+			if (string.IsNullOrEmpty(user.contact1))
 			{
 				ent2.Text = "";
 			}
 			else
 			{
-				ent2.Text = ct.contact1;
+				ent2.Text = user.contact1;
 			}
-			if (string.IsNullOrEmpty(ct.contact2))
+			if (string.IsNullOrEmpty(user.contact2))
 			{
 				ent3.Text = "";
 			}
 			else
 			{
-				ent3.Text = ct.contact2;
+				ent3.Text = user.contact2;
 			}
-			if (string.IsNullOrEmpty(ct.mailid))
+			if (string.IsNullOrEmpty(user.mailid))
 			{
 				ent4.Text = "";
 			}
 			else
 			{
-				ent4.Text = ct.mailid;
+				ent4.Text = user.mailid;
 			}
-			if (string.IsNullOrEmpty(ct.city))
+			if (string.IsNullOrEmpty(user.city))
 			{
 				ent5.Text = "";
 			}
 			else
 			{
-				ent5.Text = ct.city;
+				ent5.Text = user.city;
 			}
-			if (string.IsNullOrEmpty(ct.state))
+			if (string.IsNullOrEmpty(user.state))
 			{
 				ent6.Text = "";
 			}
 			else
 			{
-				ent6.Text = ct.state;
+				ent6.Text = user.state;
 			}
-			if (string.IsNullOrEmpty(ct.pincode))
+			if (string.IsNullOrEmpty(user.pincode))
 			{
 				ent7.Text = "";
 			}
 			else
 			{
-				ent7.Text = ct.pincode;
+				ent7.Text = user.pincode;
 			}
-			if (string.IsNullOrEmpty(ct.gender))
+			if (string.IsNullOrEmpty(user.gender))
 			{
 				picker.SelectedIndex = 0;
 			}
 			else
 			{
-				picker.SelectedItem = ct.gender;
+				picker.SelectedItem = user.gender;
 			}
-			if (string.IsNullOrEmpty(ct.job))
+			if (string.IsNullOrEmpty(user.job))
 			{
 				ent8.Text = "";
 			}
 			else
 			{
-				ent8.Text = ct.job;
+				ent8.Text = user.job;
 			}
-			if (string.IsNullOrEmpty(ct.qualification))
+			if (string.IsNullOrEmpty(user.qualification))
 			{
 				ent81.Text = "";
 			}
 			else
 			{
-				ent81.Text = ct.qualification;
+				ent81.Text = user.qualification;
 			}
-			if (string.IsNullOrEmpty(ct.salary))
+			if (string.IsNullOrEmpty(user.salary))
 			{
 				ent9.Text = "";
 			}
 			else
 			{
-				ent9.Text = ct.salary;
+				ent9.Text = user.salary;
 			}
-			if (string.IsNullOrEmpty(ct.future2))
+			if (string.IsNullOrEmpty(user.future2))
 			{
 				picker3.SelectedIndex = 0;
 			}
 			else
 			{
-				picker3.SelectedItem = ct.future2;
+				picker3.SelectedItem = user.future2;
 			}
-			dt1.Date = ct.dob;
-			if (string.IsNullOrEmpty(ct.age))
+			dt1.Date = user.dob;
+			if (string.IsNullOrEmpty(user.age))
 			{
 				ent10.Text = "";
 			}
 			else
 			{
-				ent10.Text = ct.age;
+				ent10.Text = user.age;
 			}
-			if (string.IsNullOrEmpty(ct.physicalStatus))
+			if (string.IsNullOrEmpty(user.physicalStatus))
 			{
 				picker1.SelectedIndex = 0;
 			}
 			else
 			{
-				picker1.SelectedItem = ct.physicalStatus;
+				picker1.SelectedItem = user.physicalStatus;
 			}
-			if (string.IsNullOrEmpty(ct.height))
+			if (string.IsNullOrEmpty(user.height))
 			{
 				ent11.Text = "";
 			}
 			else
 			{
-				ent11.Text = ct.height;
+				ent11.Text = user.height;
 			}
-			if (string.IsNullOrEmpty(ct.weight))
+			if (string.IsNullOrEmpty(user.weight))
 			{
 				ent12.Text = "";
 			}
 			else
 			{
-				ent12.Text = ct.weight;
+				ent12.Text = user.weight;
 			}
-			if (string.IsNullOrEmpty(ct.profileUrl) || ct.profileUrl.Contains("prf"))
+			if (string.IsNullOrEmpty(user.profileUrl) || user.profileUrl.Contains("prf"))
 			{
-				if (ct.gender == "Male")
+				if (user.gender == "Male")
 				{
 					img1.Source = "mprf.png";
 					imgurl = "mprf.png";
@@ -164,72 +164,72 @@ namespace Eldadex
 			}
 			else
 			{
-				img1.Source = ct.profileUrl;
-				imgurl = ct.profileUrl;
+				img1.Source = user.profileUrl;
+				imgurl = user.profileUrl;
 			}
-			if (string.IsNullOrEmpty(ct.language))
+			if (string.IsNullOrEmpty(user.language))
 			{
 				languageEnt.Text = "";
 			}
 			else
 			{
-				languageEnt.Text = ct.language;
+				languageEnt.Text = user.language;
 			}
-			if (string.IsNullOrEmpty(ct.createdby))
+			if (string.IsNullOrEmpty(user.createdby))
 			{
 				picker6.SelectedIndex = 0;
 			}
 			else
 			{
-				picker6.SelectedItem = ct.createdby;
+				picker6.SelectedItem = user.createdby;
 			}
-			if (string.IsNullOrEmpty(ct.aboutmyself))
+			if (string.IsNullOrEmpty(user.aboutmyself))
 			{
 				myEnt.Text = "";
 			}
 			else
 			{
-				myEnt.Text = ct.aboutmyself;
+				myEnt.Text = user.aboutmyself;
 			}
-			if (string.IsNullOrEmpty(ct.aboutMypartner))
+			if (string.IsNullOrEmpty(user.aboutMypartner))
 			{
 				partnerEnt.Text = "";
 			}
 			else
 			{
-				partnerEnt.Text = ct.aboutMypartner;
+				partnerEnt.Text = user.aboutMypartner;
 			}
-			if (string.IsNullOrEmpty(ct.mathFollowed))
+			if (string.IsNullOrEmpty(user.mathFollowed))
 			{
 				mathEnt.Text = "";
 			}
 			else
 			{
-				mathEnt.Text = ct.mathFollowed;
+				mathEnt.Text = user.mathFollowed;
 			}
-			if (string.IsNullOrEmpty(ct.bornOrReverted))
+			if (string.IsNullOrEmpty(user.bornOrReverted))
 			{
 				bonEnt.Text = "";
 			}
 			else
 			{
-				bonEnt.Text = ct.bornOrReverted;
+				bonEnt.Text = user.bornOrReverted;
 			}
-			if (string.IsNullOrEmpty(ct.relegiousInterest))
+			if (string.IsNullOrEmpty(user.relegiousInterest))
 			{
 				picker7.SelectedIndex = 0;
 			}
 			else
 			{
-				picker7.SelectedItem = ct.relegiousInterest;
+				picker7.SelectedItem = user.relegiousInterest;
 			}
-			if (string.IsNullOrEmpty(ct.country))
+			if (string.IsNullOrEmpty(user.country))
 			{
 				contEnt.Text = "";
 			}
 			else
 			{
-				contEnt.Text = ct.country;
+				contEnt.Text = user.country;
 			}
 		}
 

@@ -18,11 +18,11 @@ namespace Eldadex
 	public partial class shortlisted : ContentPage
 	{
 		private string id = "";
-		public shortlisted (Users ct)
+		public shortlisted (Users user)
 		{
 			InitializeComponent();
 			DependencyService.Get<IAdmobInterstitial>().Show("ca-app-pub-XXXXXXXXXXXXXXXX/XXXXXXXXXX");
-			id = ct.id;
+			id = user.id;
 		}
 		public async Task<List<Model.inter>> getInterests()
 		{
