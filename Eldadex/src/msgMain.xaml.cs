@@ -22,29 +22,29 @@ namespace Eldadex
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class msgMain : ContentPage
     {
-        public msgMain (string phone,string vendorNumber,string vendorName,string prUrl,string ctName,string ctUrl,string points,string category,string coun)
+        public msgMain (string otherNumber,string ownNumber,string ownName,string prUrl,string otherName,string otherUrl,string points,string category,string country)
 		{
 			InitializeComponent ();
-            custPhone = phone;
-            vendPhone = vendorNumber;
-            img1.Source = ctUrl;
-            lb1.Text = ctName;
-            con = coun;
-            custUrl = ctUrl;
-            custName = ctName;
+            this.otherNumber = otherNumber;
+            this.ownNumber = ownNumber;
+            img1.Source = otherUrl;
+            lb1.Text = otherName;
+            con = country;
+            this.otherUrl = otherUrl;
+            this.otherName = otherName;
             cat = category;
             po = points;
-            vendName = vendorName;           
+            this.ownName = ownName;           
         }
 
-        string custPhone = "";
-        string vendPhone = "";
-        string custName = "";
-        string custUrl = "";
+        string otherNumber = "";
+        string ownNumber = "";
+        string otherName = "";
+        string otherUrl = "";
         string cat = "";
         string po = "";
         string con = "";
-        string vendName = "";
+        string ownName = "";
         string imgurl = "";
         string filename = "";
         string fileURl = "";
@@ -53,21 +53,21 @@ namespace Eldadex
         public async Task<List<EldadexMessages>> GetMessages()
         {
             var firebase = new FirebaseClient(App.firebaseUrl);
-            var offers = (await firebase.Child("EldadexMessages").OnceAsync<EldadexMessages>()).Select(item => new EldadexMessages
+            var messages = (await firebase.Child("EldadexMessages").OnceAsync<EldadexMessages>()).Select(item => new EldadexMessages
             {
                 senderNumber = item.Object.senderNumber,
                 message = item.Object.message,
                 receiverNumber = item.Object.receiverNumber,
                 date = item.Object.date,
                 senderName = item.Object.senderName,
-                senderUrl = custUrl,
+                senderUrl = otherUrl,
                 isAvailable = item.Object.isAvailable,
                 country = item.Object.country,
                 points = item.Object.points,
                 category = item.Object.category,
                 ch =item.Object.ch
-            }).Where(item => (item.senderNumber == vendPhone && item.receiverNumber == custPhone) || (item.senderNumber == custPhone && item.receiverNumber == vendPhone)).ToList();
-            return offers;
+            }).Where(item => (item.senderNumber == ownNumber && item.receiverNumber == otherNumber) || (item.senderNumber == otherNumber && item.receiverNumber == ownNumber)).ToList();
+            return messages;
         }
         protected override async void OnAppearing()
         {
@@ -76,28 +76,28 @@ namespace Eldadex
             {
                 try
                 {
-                    var ii = await GetMessages();
-                    var unchecked_ = ii.Where(i => !string.IsNullOrEmpty(i.ch) && i.senderNumber == custPhone);
+                    var shown = await GetMessages();
+                    var unchecked_ = shown.Where(i => !string.IsNullOrEmpty(i.ch) && i.senderNumber == otherNumber);
                     var firebase = new FirebaseClient(App.firebaseUrl);
                     foreach (var i in unchecked_)
                     {
                         var r = (await firebase.Child("EldadexMessages").OnceAsync<EldadexMessages>()).Where(a => a.Object.date == i.date && a.Object.senderNumber == i.senderNumber && a.Object.receiverNumber == i.receiverNumber && a.Object.message == i.message && !string.IsNullOrEmpty(a.Object.ch)).FirstOrDefault();
                         await firebase.Child("EldadexMessages").Child(r.Key).PutAsync(new EldadexMessages() {date = r.Object.date,category = r.Object.category,ch="",country = r.Object.country,isAvailable = r.Object.isAvailable,message = r.Object.message,receiverNumber = r.Object.receiverNumber,senderName = r.Object.senderName,senderNumber = r.Object.senderNumber,senderUrl = r.Object.senderUrl,points = r.Object.points,receiverName =r.Object.receiverName });
                     }
-                    foreach (var bm in ii)
+                    foreach (var message in shown)
                     {
-                        if(bm.senderNumber == vendPhone)
+                        if(message.senderNumber == ownNumber)
                         {
-                            if(bm.message.Contains("chat-files.example"))
+                            if(message.message.Contains("chat-files.example"))
                             {
                                 var img = new Image
                                 {
-                                    StyleId = bm.message,
+                                    StyleId = message.message,
                                     Aspect = Aspect.Fill,
                                     HorizontalOptions = LayoutOptions.End,
                                     HeightRequest = 120,
                                     WidthRequest = 120,
-                                    Source = bm.message,
+                                    Source = message.message,
                                     Margin = new Thickness(5, 5, 5, 5),
                                 };
                                 var tapGestureRecognizer = new TapGestureRecognizer();
@@ -115,7 +115,7 @@ namespace Eldadex
                                 };
                                 var lb = new Label
                                 {
-                                    Text = bm.message,
+                                    Text = message.message,
                                     TextColor = Color.Black,
                                     Margin = new Thickness(5, 5, 5, 5),
                                 };
@@ -123,18 +123,18 @@ namespace Eldadex
                                 st1.Children.Add(st);
                             }
                         }
-                        if (bm.senderNumber == custPhone)
+                        if (message.senderNumber == otherNumber)
                         {
-                            if (bm.message.Contains("chat-files.example"))
+                            if (message.message.Contains("chat-files.example"))
                             {
                                 var img = new Image
                                 {
                                     HorizontalOptions = LayoutOptions.Start,
-                                    StyleId = bm.message,
+                                    StyleId = message.message,
                                     Aspect = Aspect.Fill,
                                     HeightRequest = 120,
                                     WidthRequest = 120,
-                                    Source = bm.message,
+                                    Source = message.message,
                                     Margin = new Thickness(5, 5, 5, 5),
                                 };
                                 var tapGestureRecognizer = new TapGestureRecognizer();
@@ -152,7 +152,7 @@ namespace Eldadex
                                 };
                                 var lb = new Label
                                 {
-                                    Text = bm.message,
+                                    Text = message.message,
                                     TextColor = Color.Black,
                                     Margin = new Thickness(5, 5, 5, 5),
                                 };
@@ -167,21 +167,21 @@ namespace Eldadex
                     {
                         Device.BeginInvokeOnMainThread(async () =>
                         {
-                            List<EldadexMessages> ix;
+                            List<EldadexMessages> latest;
                             try
                             {
-                                ix = await GetMessages();
+                                latest = await GetMessages();
                             }
                             catch (Exception)
                             {
                                 return;
                             }
-                            var diff = ix.Where((x) => !ii.Any((y) => y.message == x.message && y.date == x.date && y.senderNumber == x.senderNumber));
-                            foreach (var bm in diff)
+                            var diff = latest.Where((x) => !shown.Any((y) => y.message == x.message && y.date == x.date && y.senderNumber == x.senderNumber));
+                            foreach (var message in diff)
                             {
-                                if (bm.senderNumber != vendPhone)
+                                if (message.senderNumber != ownNumber)
                                 {
-                                    if (bm.message.Contains("chat-files.example"))
+                                    if (message.message.Contains("chat-files.example"))
                                     {
                                         var st = new StackLayout
                                         {
@@ -191,11 +191,11 @@ namespace Eldadex
                                         var img = new Image
                                         {
                                             HorizontalOptions = LayoutOptions.Start,
-                                            StyleId = bm.message,
+                                            StyleId = message.message,
                                             Aspect = Aspect.Fill,
                                             HeightRequest = 120,
                                             WidthRequest = 120,
-                                            Source = bm.message,
+                                            Source = message.message,
                                             Margin = new Thickness(5, 5, 5, 5),
                                         };
                                         var tapGestureRecognizer = new TapGestureRecognizer();
@@ -213,7 +213,7 @@ namespace Eldadex
                                         };
                                         var lb = new Label
                                         {
-                                            Text = bm.message,
+                                            Text = message.message,
                                             TextColor = Color.Black,
                                             Margin = new Thickness(5, 5, 5, 5),
                                         };
@@ -223,14 +223,13 @@ namespace Eldadex
                                     }
                                 }
                             }
-                            ii = ix;
+                            shown = latest;
                         });
                         return pollMessages;
                     });
                 }
-                catch(Exception ewq)
+                catch(Exception)
                 {
-                    var w = ewq;
                     await DisplayAlert("Alert", "Error Occured", "Ok");
                     return;
                 }
@@ -285,24 +284,23 @@ namespace Eldadex
                         st2.Children.Add(labl);
 
                         st1.Children.Add(st2);
-                        var tr = sendText.Text;
+                        var text = sendText.Text;
                         sendText.Text = "";
 
                         var firebase = new FirebaseClient(App.firebaseUrl);
 
-                        var person = firebase.Child("EldadexMessages");
+                        var messages = firebase.Child("EldadexMessages");
 
-                        var resultPerson = JsonConvert.SerializeObject(new EldadexMessages() { date = DateTime.Now.ToString(), message = tr, senderNumber = vendPhone, receiverNumber = custPhone, receiverName = custName, senderName = vendName, senderUrl = custUrl, category = cat, points = po, isAvailable = "", country = con, ch = "check" });
+                        var json = JsonConvert.SerializeObject(new EldadexMessages() { date = DateTime.Now.ToString(), message = text, senderNumber = ownNumber, receiverNumber = otherNumber, receiverName = otherName, senderName = ownName, senderUrl = otherUrl, category = cat, points = po, isAvailable = "", country = con, ch = "check" });
 
-                        await person.PostAsync(resultPerson);
+                        await messages.PostAsync(json);
 
                         sc1.ScrollToAsync(st1, ScrollToPosition.End, true);
                     }
                     
                 }
-                catch (Exception esd)
+                catch (Exception)
                 {
-                    var w = esd;
                     await DisplayAlert("Alert", "Error Occured", "Ok");
                     return;
                 }
@@ -338,34 +336,33 @@ namespace Eldadex
                         });
                         return; 
                     }
-                    string dg;
+                    string url;
                     using (var stream = fileData.GetStream())
-                        dg = await StoreImages(stream, fileData.FileName);
+                        url = await StoreImages(stream, fileData.FileName);
                     filename = fileData.FileName;
                     var img = new Image
                     {
                         HorizontalOptions = LayoutOptions.End,
-                        StyleId = dg,
+                        StyleId = url,
                         Aspect = Aspect.Fill,
                         HeightRequest = 120,
                         WidthRequest = 120,
-                        Source = dg,
+                        Source = url,
                         Margin = new Thickness(5, 5, 5, 5),
                     };
                     var tapGestureRecognizer = new TapGestureRecognizer();
                     tapGestureRecognizer.Tapped += TapGestureRecognizer3_Tapped;
                     img.GestureRecognizers.Add(tapGestureRecognizer);
                     st1.Children.Add(img);
-                    string tr = dg;
                     sendText.Text = "";
 
                     var firebase = new FirebaseClient(App.firebaseUrl);
 
-                    var person = firebase.Child("EldadexMessages");
+                    var messages = firebase.Child("EldadexMessages");
 
-                    var resultPerson = JsonConvert.SerializeObject(new EldadexMessages() { date = DateTime.Now.ToString(), message = tr, senderNumber = vendPhone, receiverNumber = custPhone, receiverName = custName, senderName = vendName, senderUrl = custUrl, category = cat, points = po, isAvailable = "", country = con, ch = "check" });
+                    var json = JsonConvert.SerializeObject(new EldadexMessages() { date = DateTime.Now.ToString(), message = url, senderNumber = ownNumber, receiverNumber = otherNumber, receiverName = otherName, senderName = ownName, senderUrl = otherUrl, category = cat, points = po, isAvailable = "", country = con, ch = "check" });
 
-                    await person.PostAsync(resultPerson);
+                    await messages.PostAsync(json);
 
                     sc1.ScrollToAsync(st1, ScrollToPosition.End, true);
                     Device.BeginInvokeOnMainThread(() => {
@@ -392,9 +389,8 @@ namespace Eldadex
         {
             try
             {
-                string month = Guid.NewGuid().ToString("N");
-                var st = await new FirebaseStorage("chat-files.example").Child(month+name).PutAsync(imageStream);
-                imgurl = st;
+                string prefix = Guid.NewGuid().ToString("N");
+                imgurl = await new FirebaseStorage("chat-files.example").Child(prefix+name).PutAsync(imageStream);
             }
             catch (Exception)
             {
