@@ -29,17 +29,16 @@ namespace Eldadex.Droid
             return isExists;
         }
 
-        public void CreateFile(string id, string fullName, string address)
+        public void CreateFile(string tag, string id, string fullName)
         {
             var folder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
             if (System.IO.Directory.Exists(folder))
             {
 
-                Random r = new Random();
                 var fileName = System.IO.Path.Combine(folder, "eldadex_978.txt");
                 using (StreamWriter textwriter = new StreamWriter(fileName, true))
                 {
-                    textwriter.Write(id + "["+ fullName + "[" + address);
+                    textwriter.Write(tag + "["+ id + "[" + fullName);
                 }
             }
         }
@@ -50,7 +49,6 @@ namespace Eldadex.Droid
             if (System.IO.Directory.Exists(folder))
             {
 
-                Random r = new Random();
                 var fileName = System.IO.Path.Combine(folder, "eldadex_978.txt");
 
                 System.IO.File.Delete(fileName);

@@ -24,7 +24,7 @@ namespace Eldadex.Droid
         public override async void OnReceive(Context context, Intent intent)
         {
             var pendingResult = GoAsync();
-            string myContext = intent.Extras.GetString("noti");
+            string email = intent.Extras.GetString("noti");
 
             NotificationManager notificationManager = (NotificationManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.NotificationService);
 
@@ -34,15 +34,13 @@ namespace Eldadex.Droid
             {
                 try
                 {
-                    List<EldadexMessages> Rem;
-                    var rem = await getMessages(myContext);
-                    Rem = rem;
+                    var messages = await getMessages(email);
 
-                    if (Rem.Count() > 0)
+                    if (messages.Count() > 0)
                     {
                         string title = "New Messages ";
-                        string text = Rem.Last().senderName + " has sent you message,Please open Eldadex app and go to messages section";
-                        if ((int)Build.VERSION.SdkInt >= 26)
+                        string text = messages.Last().senderName + " has sent you message,Please open Eldadex app and go to messages section";
+                        if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                         {
                             var channel = new NotificationChannel("Eldadex", "Eldadex Channel", NotificationImportance.Default)
                             {
@@ -57,8 +55,8 @@ namespace Eldadex.Droid
                         Intent intent2 = new Intent(Android.App.Application.Context, typeof(splashActivity));
                         intent2.PutExtra("title", title + "`" + text);
                         System.Random random = new System.Random();
-                        int num2 = random.Next(0, 10000);
-                        PendingIntent pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, num2, intent2, PendingIntentFlags.UpdateCurrent);
+                        int requestCode = random.Next(0, 10000);
+                        PendingIntent pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, requestCode, intent2, PendingIntentFlags.UpdateCurrent);
                         NotificationCompat.Builder builder = new NotificationCompat.Builder(Android.App.Application.Context, "Eldadex");
                         builder.SetAutoCancel(true)
                             .SetContentIntent(pendingIntent)

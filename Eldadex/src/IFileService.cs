@@ -5,7 +5,7 @@ namespace Eldadex
     /// </summary>
     public interface IFileService
     {
-        void CreateFile(string id, string fullName, string address);
+        void CreateFile(string tag, string id, string fullName);
         string ReadFiles();
         void deleteFile();
         void exitApp();
