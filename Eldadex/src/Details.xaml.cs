@@ -13,11 +13,11 @@ namespace Eldadex
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Details : ContentPage
     {
-        string ss = "";
+        string id = "";
         public Details(accpeted us)
         {
             InitializeComponent();
-            ss = us.id;
+            id = us.id;
 
         }
         protected async override void OnAppearing()
@@ -27,7 +27,7 @@ namespace Eldadex
             List<Users> alld;
             try
             {
-                alld = await getUsers(ss);
+                alld = await getUsers(id);
             }
             catch (Exception)
             {

@@ -11,15 +11,15 @@ namespace Eldadex
     [DesignTimeVisible(false)]
     public partial class MainPage : ContentPage
     {
-        MainViewModel bm;
+        MainViewModel viewModel;
 
         public MainPage()
         {                       
             InitializeComponent();
-            this.bm = new MainViewModel();
+            this.viewModel = new MainViewModel();
             // The sheet binds IsOpen to IsOpenCustom on this view model, so the binding context
             // must be set before it can open.
-            this.btm.BindingContext = bm;
+            this.btm.BindingContext = viewModel;
         }
         
         

@@ -11,11 +11,11 @@ namespace Eldadex
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class forgotPassword : ContentPage
     {
-        string em = "";
+        string email = "";
         public forgotPassword(string email)
         {
             InitializeComponent();
-            em = email;
+            this.email = email;
         }
 
         private async void btn1_Clicked(object sender, EventArgs e)
@@ -37,11 +37,11 @@ namespace Eldadex
                 try
                 {
                 var firebase = new FirebaseClient(App.firebaseUrl);
-                var getemail = (await firebase
+                var matches = (await firebase
                     .Child("Users")
-                    .OnceAsync<Users>()).Where(a => a.Object.mailid == em);
+                    .OnceAsync<Users>()).Where(a => a.Object.mailid == email);
 
-                var res = getemail.FirstOrDefault();
+                var res = matches.FirstOrDefault();
                 if (res == null)
                 {
                     act1.IsRunning = false;

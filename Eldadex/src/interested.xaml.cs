@@ -23,7 +23,7 @@ namespace Eldadex
         {
             var firebase = new FirebaseClient(App.firebaseUrl);
 
-            var subreddits = (await firebase
+            var entries = (await firebase
                   .Child("requests")
                   .OnceAsync<requests>()).Select(item => new requests
                   {
@@ -34,7 +34,7 @@ namespace Eldadex
 
                   }).Where(item => item.userid == App.id)
                       .ToList();
-            return subreddits;
+            return entries;
         }
         protected async override void OnAppearing()
         {
@@ -50,9 +50,9 @@ namespace Eldadex
             var g = await getRequests();
             if(g.Count()>0)
             {
-                var iq = g[0].accpetedList.Split(',');
-                var jkl = g[0].idList.Split(',');
-                foreach (var item in iq)
+                var acceptedIds = g[0].accpetedList.Split(',');
+                var waitingIds = g[0].idList.Split(',');
+                foreach (var item in acceptedIds)
                 {
                     if (!string.IsNullOrEmpty(item)&& item!=App.id)
                     {
@@ -71,7 +71,7 @@ namespace Eldadex
                         }
                     }
                 }
-                foreach (var item in jkl)
+                foreach (var item in waitingIds)
                 {
                     if (!string.IsNullOrEmpty(item) && item != App.id)
                     {
@@ -111,7 +111,7 @@ namespace Eldadex
         {
             var firebase = new FirebaseClient(App.firebaseUrl);
 
-            var subreddits = (await firebase
+            var users = (await firebase
                   .Child("Users")
                   .OnceAsync<Users>()).Select(item => new Users
                   {
@@ -150,7 +150,7 @@ namespace Eldadex
 
                   }).Where(item => item.id == id)
                       .ToList();
-            return subreddits;
+            return users;
         }
 
         private async void int1_Clicked(object sender, EventArgs e)

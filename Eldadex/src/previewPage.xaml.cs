@@ -12,15 +12,15 @@ namespace Eldadex
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class previewPage : ContentPage
     {
-        string id = "";
-        public previewPage(string sid)
+        string design = "";
+        public previewPage(string design)
         {
             InitializeComponent();
-            id = sid;
+            this.design = design;
         }
         public async System.Threading.Tasks.Task<List<Users>> getUsers()
         {
-            var vendor = (await new FirebaseClient(App.firebaseUrl)
+            var users = (await new FirebaseClient(App.firebaseUrl)
                 .Child("Users").OnceAsync<Users>()).Select(item => new Users
                 {
                     isActivated = item.Object.isActivated,
@@ -57,79 +57,79 @@ namespace Eldadex
                     mathFollowed = item.Object.mathFollowed
 
                 }).Where(item => item.id == App.id);
-            return vendor.ToList();
+            return users.ToList();
         }
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-            List<Users> vendor;
+            List<Users> users;
             try
             {
-                vendor = await getUsers();
+                users = await getUsers();
             }
             catch (Exception)
             {
                 await DisplayAlert("Alert", "Error Occured", "Ok");
                 return;
             }
-            if (vendor.Count() == 0)
+            if (users.Count() == 0)
                 return;
-            if(string.IsNullOrEmpty(vendor[0].fullname))
+            if(string.IsNullOrEmpty(users[0].fullname))
             {
                 grd1.HeightRequest = 0;
                 grd11.HeightRequest = 0;
             }
             else
             {
-                txt1.Text = vendor[0].fullname;
+                txt1.Text = users[0].fullname;
             }
-            if (string.IsNullOrEmpty(vendor[0].city))
+            if (string.IsNullOrEmpty(users[0].city))
             {
                 grd2.HeightRequest = 0;
                 grd22.HeightRequest = 0;
             }
             else
             {
-                txt2.Text = vendor[0].city;
+                txt2.Text = users[0].city;
             }
-            if (string.IsNullOrEmpty(vendor[0].state))
+            if (string.IsNullOrEmpty(users[0].state))
             {
                 grd3.HeightRequest = 0;
                 grd33.HeightRequest = 0;
             }
             else
             {
-                txt3.Text = vendor[0].state;
+                txt3.Text = users[0].state;
             }
-            if (string.IsNullOrEmpty(vendor[0].pincode))
+            if (string.IsNullOrEmpty(users[0].pincode))
             {
                 grd4.HeightRequest = 0;
                 grd44.HeightRequest = 0;
             }
             else
             {
-                txt4.Text = vendor[0].pincode;
+                txt4.Text = users[0].pincode;
 
             }
-            if (string.IsNullOrEmpty(vendor[0].gender))
+            if (string.IsNullOrEmpty(users[0].gender))
             {
                 grd5.HeightRequest = 0;
                 grd55.HeightRequest = 0;
             }
             else
             {
-                txt5.Text = vendor[0].gender;
+                txt5.Text = users[0].gender;
             }
-            if (string.IsNullOrEmpty(vendor[0].mailid))
+            if (string.IsNullOrEmpty(users[0].mailid))
             {
                 grd6.HeightRequest = 0;
                 grd66.HeightRequest = 0;
             }
             else
             {
-                txt6.Text = vendor[0].mailid;
+                txt6.Text = users[0].mailid;
             }
-            if (string.IsNullOrEmpty(vendor[0].job))
+            if (string.IsNullOrEmpty(users[0].job))
             {
                 grd7.HeightRequest = 0;
                 grd77.HeightRequest = 0;
@@ -138,9 +138,9 @@ namespace Eldadex
             }
             else
             {
-                txt7.Text = vendor[0].job;
+                txt7.Text = users[0].job;
             }
-            if (string.IsNullOrEmpty(vendor[0].qualification))
+            if (string.IsNullOrEmpty(users[0].qualification))
             {
                 grd8.HeightRequest = 0;
                 grd88.HeightRequest = 0;
@@ -149,9 +149,9 @@ namespace Eldadex
             }
             else
             {
-                txt8.Text = vendor[0].qualification;
+                txt8.Text = users[0].qualification;
             }
-            if (string.IsNullOrEmpty(vendor[0].dob.ToString()))
+            if (string.IsNullOrEmpty(users[0].dob.ToString()))
             {
                 grd9.HeightRequest = 0;
                 grd99.HeightRequest = 0;
@@ -160,9 +160,9 @@ namespace Eldadex
             }
             else
             {
-                txt9.Text = vendor[0].dob.ToString();
+                txt9.Text = users[0].dob.ToString();
             }
-            if (string.IsNullOrEmpty(vendor[0].height))
+            if (string.IsNullOrEmpty(users[0].height))
             {
                 grd10.HeightRequest = 0;
                 grd100.HeightRequest = 0;
@@ -171,9 +171,9 @@ namespace Eldadex
             }
             else
             {
-                txt10.Text = vendor[0].height;
+                txt10.Text = users[0].height;
             }
-            if (string.IsNullOrEmpty(vendor[0].weight))
+            if (string.IsNullOrEmpty(users[0].weight))
             {
                 grd11t.HeightRequest = 0;
                 grd110.HeightRequest = 0;
@@ -182,9 +182,9 @@ namespace Eldadex
             }
             else
             {
-                txt11.Text = vendor[0].weight;
+                txt11.Text = users[0].weight;
             }
-            if (string.IsNullOrEmpty(vendor[0].future2))
+            if (string.IsNullOrEmpty(users[0].future2))
             {
                 grd12t.HeightRequest = 0;
                 grd120.HeightRequest = 0;
@@ -193,9 +193,9 @@ namespace Eldadex
             }
             else
             {
-                txt12.Text = vendor[0].future2;
+                txt12.Text = users[0].future2;
             }
-            if (string.IsNullOrEmpty(vendor[0].language))
+            if (string.IsNullOrEmpty(users[0].language))
             {
                 grd13t.HeightRequest = 0;
                 grd130.HeightRequest = 0;
@@ -204,9 +204,9 @@ namespace Eldadex
             }
             else
             {
-                txt13.Text = vendor[0].language;
+                txt13.Text = users[0].language;
             }
-            if (string.IsNullOrEmpty(vendor[0].relegiousInterest))
+            if (string.IsNullOrEmpty(users[0].relegiousInterest))
             {
                 grd14t.HeightRequest = 0;
                 grd140.HeightRequest = 0;
@@ -215,9 +215,9 @@ namespace Eldadex
             }
             else
             {
-                txt14.Text = vendor[0].relegiousInterest;
+                txt14.Text = users[0].relegiousInterest;
             }
-            if (string.IsNullOrEmpty(vendor[0].mathFollowed))
+            if (string.IsNullOrEmpty(users[0].mathFollowed))
             {
                 grd15t.HeightRequest = 0;
                 grd150.HeightRequest = 0;
@@ -226,9 +226,9 @@ namespace Eldadex
             }
             else
             {
-                txt15.Text = vendor[0].mathFollowed;
+                txt15.Text = users[0].mathFollowed;
             }
-            if (string.IsNullOrEmpty(vendor[0].aboutmyself))
+            if (string.IsNullOrEmpty(users[0].aboutmyself))
             {
                 grd16t.HeightRequest = 0;
                 grd160.HeightRequest = 0;
@@ -237,9 +237,9 @@ namespace Eldadex
             }
             else
             {
-                txt16.Text = vendor[0].aboutmyself;
+                txt16.Text = users[0].aboutmyself;
             }
-            img1.Source = id;
+            img1.Source = design;
         }
     }
 }

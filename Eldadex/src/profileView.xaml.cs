@@ -77,17 +77,17 @@ namespace Eldadex
                 await DisplayAlert("Alert", "Error Occured", "Ok");
                 return;
             }
-            var biododata = objData.Count() > 0 ? objData[0].future1 : "";
-            if (string.IsNullOrEmpty(biododata))
+            var biodata = objData.Count() > 0 ? objData[0].future1 : "";
+            if (string.IsNullOrEmpty(biodata))
                 await DisplayAlert("Alert", "User has not uploaded biodata", "Ok");
-            else if (biododata.Contains(".png") || biododata.Contains(".jpg") || biododata.Contains(".jpeg"))
+            else if (biodata.Contains(".png") || biodata.Contains(".jpg") || biodata.Contains(".jpeg"))
             {
                 web1.IsVisible = false;
                 img1.IsVisible = true;
-                img1.Source = biododata;
+                img1.Source = biodata;
             }
                 
-             else {    Device.OpenUri(new Uri(biododata)); }
+             else {    Device.OpenUri(new Uri(biodata)); }
         }
 
     }

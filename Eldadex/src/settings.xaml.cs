@@ -250,21 +250,21 @@ namespace Eldadex
 
 			else
 			{
-				string imh = "";
+				string profileUrl = "";
 				if (imgurl.Contains("prf"))
 				{
 					if (picker.SelectedIndex == 0)
 					{
-						imh = "mprf.png";
+						profileUrl = "mprf.png";
 					}
 					else
 					{
-						imh = "fprf.png";
+						profileUrl = "fprf.png";
 					}
 				}
 				else
 				{
-					imh = imgurl;
+					profileUrl = imgurl;
 				}
 				try
 				{
@@ -300,7 +300,7 @@ namespace Eldadex
 					maritalStatus = fire.Object.maritalStatus,
 					id = fire.Object.id,
 					isActivated = "true",
-					profileUrl = imh,
+					profileUrl = profileUrl,
 					aboutMypartner = partnerEnt.Text,
 					aboutmyself = myEnt.Text,
 					mathFollowed = mathEnt.Text,
@@ -374,14 +374,14 @@ namespace Eldadex
 				pbar11.IsVisible = true;
 				pbar11.IsRunning = true;
 			});
-			var fil = await CrossFilePicker.Current.PickFile();
-			if (fil != null)
+			var file = await CrossFilePicker.Current.PickFile();
+			if (file != null)
 			{
 				try
 				{
-					using (var stream = fil.GetStream())
+					using (var stream = file.GetStream())
 						await StoreImages(stream);
-					img1.Source = ImageSource.FromStream(() => { return fil.GetStream(); });
+					img1.Source = ImageSource.FromStream(() => { return file.GetStream(); });
 					await DisplayAlert("done", "Uploaded the image,Click update to update profile pic", "Ok");
 				}
 				catch (Exception)
@@ -411,14 +411,13 @@ namespace Eldadex
 					rng.GetBytes(nameBytes);
 				}
 
-				string dd = BitConverter.ToString(nameBytes).Replace("-", "").ToLowerInvariant();
+				string name = BitConverter.ToString(nameBytes).Replace("-", "").ToLowerInvariant();
 				await new FirebaseStorage("profiles-app.example")
-			.Child(dd.ToString() + ".jpg")
+			.Child(name + ".jpg")
 			.PutAsync(imageStream);
 
-				var urlTask = new FirebaseStorage("profiles-app.example")
-				  .Child(dd.ToString() + ".jpg").GetDownloadUrlAsync();
-				imgurl = await urlTask;
+				imgurl = await new FirebaseStorage("profiles-app.example")
+				  .Child(name + ".jpg").GetDownloadUrlAsync();
 
 			}
 			catch (Exception)

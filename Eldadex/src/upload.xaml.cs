@@ -29,12 +29,12 @@ namespace Eldadex
                 pbar1.IsVisible = true;
                 pbar1.IsRunning = true;
             });
-           var f = await CrossFilePicker.Current.PickFile();
+           var file = await CrossFilePicker.Current.PickFile();
            
            
            
             
-            if(f==null)
+            if(file==null)
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -48,8 +48,8 @@ namespace Eldadex
             try
             {
             string fileUrl;
-            using (var stream = f.GetStream())
-                fileUrl = await StoreImages(stream, f.FileName);
+            using (var stream = file.GetStream())
+                fileUrl = await StoreImages(stream, file.FileName);
            
             var firebase = new FirebaseClient(App.firebaseUrl);
             var db = (await firebase.Child("Users").OnceAsync<Users>()).Where(user => user.Object.id == App.id).FirstOrDefault();
@@ -76,33 +76,31 @@ namespace Eldadex
 
             try
             {
-                string r = Guid.NewGuid().ToString("N");
+                string key = Guid.NewGuid().ToString("N");
                 name = name.ToLower();
-                string d = r + Path.GetExtension(name);
+                string fileName = key + Path.GetExtension(name);
                 if (name.Contains(".png") || name.Contains(".jpg") || name.Contains(".jpeg"))
                 {
-                    d = r + ".jpg";
+                    fileName = key + ".jpg";
                 }
               
                   if(name.Contains(".pdf"))
                 {
-                    d = r + ".pdf";
+                    fileName = key + ".pdf";
                 }
                 if (name.Contains(".doc"))
                 {
-                    d = r + ".doc";
+                    fileName = key + ".doc";
                 }
 
 
-                var stt = await new FirebaseStorage("YOUR_FIREBASE_PROJECT.appspot.com")
-                    .Child(d)
+                await new FirebaseStorage("YOUR_FIREBASE_PROJECT.appspot.com")
+                    .Child(fileName)
                     .PutAsync(imageStream);
               
-                var url = await new FirebaseStorage("YOUR_FIREBASE_PROJECT.appspot.com")
-                    .Child(d)
+                imgurl = await new FirebaseStorage("YOUR_FIREBASE_PROJECT.appspot.com")
+                    .Child(fileName)
                    .GetDownloadUrlAsync();
-                
-                imgurl = url;
 
             }
             catch (Exception)

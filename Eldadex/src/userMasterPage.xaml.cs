@@ -64,22 +64,22 @@ namespace Eldadex
 		protected async override void OnAppearing()
         {
             base.OnAppearing();
-			List<Model.Users> utype;
+			List<Model.Users> users;
 			try
 			{
-				utype = await getUsers();
+				users = await getUsers();
 			}
 			catch (Exception)
 			{
 				await DisplayAlert("Alert", "Error Occured", "Ok");
 				return;
 			}
-			if (utype.Count() == 0)
+			if (users.Count() == 0)
 				return;
-			txt1.Text = utype[0].fullname;
-			if (string.IsNullOrEmpty(utype[0].profileUrl) || utype[0].profileUrl.Contains("prf"))
+			txt1.Text = users[0].fullname;
+			if (string.IsNullOrEmpty(users[0].profileUrl) || users[0].profileUrl.Contains("prf"))
 			{
-				if(utype[0].gender== "Male")
+				if(users[0].gender== "Male")
                 {
 					img1.Source = "mprf.png";
 				}
@@ -91,10 +91,10 @@ namespace Eldadex
 			}
 			else
 			{
-				img1.Source = utype[0].profileUrl;
+				img1.Source = users[0].profileUrl;
 
 			}
-			this.BindingContext = new MasterViewModel(utype[0]);
+			this.BindingContext = new MasterViewModel(users[0]);
 		}
 	}
 }
