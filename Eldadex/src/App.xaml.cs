@@ -81,7 +81,7 @@ namespace Eldadex
         {
             var firebase = new FirebaseClient(App.firebaseUrl)
             .Child("Users");
-            var users = (await firebase.OnceAsync<Users>()).Select(item => new Users
+            return (await firebase.OnceAsync<Users>()).Select(item => new Users
             {
                 job = item.Object.job,
                 age = item.Object.age,
@@ -116,7 +116,6 @@ namespace Eldadex
                 language = item.Object.language,
                 relegiousInterest = item.Object.relegiousInterest
             }).Where(i => i.id == id).ToList();
-            return users.ToList();
         }
 
         protected override void OnStart()

@@ -26,7 +26,7 @@ namespace Eldadex
         {
             var firebase = new FirebaseClient(App.firebaseUrl);
 
-            var users = (await firebase
+            return (await firebase
               .Child("Users")
               .OnceAsync<Users>()).Select(item => new Users
               {
@@ -56,7 +56,6 @@ namespace Eldadex
                   password = item.Object.password,
                   profileUrl = item.Object.profileUrl
               }).Where(item => item.mailid == phone.Text).ToList();
-            return users;
         }
 
        

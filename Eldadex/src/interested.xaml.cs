@@ -23,7 +23,7 @@ namespace Eldadex
         {
             var firebase = new FirebaseClient(App.firebaseUrl);
 
-            var entries = (await firebase
+            return (await firebase
                   .Child("requests")
                   .OnceAsync<requests>()).Select(item => new requests
                   {
@@ -34,7 +34,6 @@ namespace Eldadex
 
                   }).Where(item => item.userid == App.id)
                       .ToList();
-            return entries;
         }
         protected async override void OnAppearing()
         {
@@ -111,7 +110,7 @@ namespace Eldadex
         {
             var firebase = new FirebaseClient(App.firebaseUrl);
 
-            var users = (await firebase
+            return (await firebase
                   .Child("Users")
                   .OnceAsync<Users>()).Select(item => new Users
                   {
@@ -150,7 +149,6 @@ namespace Eldadex
 
                   }).Where(item => item.id == id)
                       .ToList();
-            return users;
         }
 
         private async void int1_Clicked(object sender, EventArgs e)

@@ -53,7 +53,7 @@ namespace Eldadex
         public async Task<List<EldadexMessages>> GetMessages()
         {
             var firebase = new FirebaseClient(App.firebaseUrl);
-            var messages = (await firebase.Child("EldadexMessages").OnceAsync<EldadexMessages>()).Select(item => new EldadexMessages
+            return (await firebase.Child("EldadexMessages").OnceAsync<EldadexMessages>()).Select(item => new EldadexMessages
             {
                 senderNumber = item.Object.senderNumber,
                 message = item.Object.message,
@@ -67,7 +67,6 @@ namespace Eldadex
                 category = item.Object.category,
                 ch =item.Object.ch
             }).Where(item => (item.senderNumber == ownNumber && item.receiverNumber == otherNumber) || (item.senderNumber == otherNumber && item.receiverNumber == ownNumber)).ToList();
-            return messages;
         }
         protected override async void OnAppearing()
         {

@@ -20,7 +20,7 @@ namespace Eldadex
         }
         public async System.Threading.Tasks.Task<List<Users>> getUsers()
         {
-            var users = (await new FirebaseClient(App.firebaseUrl)
+            return (await new FirebaseClient(App.firebaseUrl)
                 .Child("Users").OnceAsync<Users>()).Select(item => new Users
                 {
                     isActivated = item.Object.isActivated,
@@ -56,8 +56,7 @@ namespace Eldadex
                     language = item.Object.language,
                     mathFollowed = item.Object.mathFollowed
 
-                }).Where(item => item.id == App.id);
-            return users.ToList();
+                }).Where(item => item.id == App.id).ToList();
         }
         protected override async void OnAppearing()
         {

@@ -116,7 +116,7 @@ namespace Eldadex
 		public async Task<List<inter>> getInterests()
         { 
              var firebase = new FirebaseClient(App.firebaseUrl);
-			 var lst1= (await firebase
+			 return (await firebase
             .Child("inter")
             .OnceAsync<inter>()).Select(item => new inter
             {
@@ -124,12 +124,11 @@ namespace Eldadex
                 userid=item.Object.userid
                
             }).Where(item=>item.userid==App.id).ToList();
-            return lst1;
         }
 		public async Task<List<requests>> getRequests()
         { 
              var firebase = new FirebaseClient(App.firebaseUrl);
-			 var lst1= (await firebase
+			 return (await firebase
             .Child("requests")
             .OnceAsync<requests>()).Select(item => new requests
             {
@@ -137,7 +136,6 @@ namespace Eldadex
                 userid=item.Object.userid
                
             }).Where(item=>item.userid==App.id).ToList();
-            return lst1;
         }
 		  protected async override void OnAppearing()
         {
@@ -181,12 +179,12 @@ namespace Eldadex
                 try
                 {
 				var firebase = new FirebaseClient(App.firebaseUrl); 
-				var lst1= (await firebase
+				var entry= (await firebase
                 .Child("inter")
                 .OnceAsync<inter>()).Where(a => a.Object.userid == App.id).FirstOrDefault();
-				if(lst1!=null)
+				if(entry!=null)
 				{
-				    string s=lst1.Object.idList;
+				    string s=entry.Object.idList;
 				    if(imgsourc=="sh1.png")
 				    {
 				    	btn.Source="sh2.png";
@@ -199,10 +197,10 @@ namespace Eldadex
 				    }
                     await firebase
                     .Child("inter")
-                    .Child(lst1.Key)
+                    .Child(entry.Key)
                     .PutAsync(new inter
 				    {
-				    	userid=lst1.Object.userid,
+				    	userid=entry.Object.userid,
 				    	idList=s
 				    });
 				}
@@ -248,12 +246,12 @@ namespace Eldadex
 
 				
 				var firebase = new FirebaseClient(App.firebaseUrl); 
-				var lst1= (await firebase
+				var entry= (await firebase
                 .Child("requests")
                 .OnceAsync<requests>()).Where(a => a.Object.userid == App.id).FirstOrDefault();
-				if(lst1!=null)
+				if(entry!=null)
 				{
-				    string s=lst1.Object.idList;
+				    string s=entry.Object.idList;
 				    if(imgsourc=="bh1.png")
 				    {
 				    	btn.Source="bh2.png";
@@ -294,13 +292,13 @@ namespace Eldadex
 				    }
                     await firebase
                     .Child("requests")
-                    .Child(lst1.Key)
+                    .Child(entry.Key)
                     .PutAsync(new requests
 				    {
-				    	userid=lst1.Object.userid,
+				    	userid=entry.Object.userid,
 				    	idList=s,
-				    	accpetedList=lst1.Object.accpetedList,
-				    	rejectedList=lst1.Object.rejectedList
+				    	accpetedList=entry.Object.accpetedList,
+				    	rejectedList=entry.Object.rejectedList
 				    });
 				}
 				else

@@ -20,7 +20,7 @@ namespace Eldadex
 		public async Task<List<Eldadex.Model.Users>> getUsers()
 		{
 			var firebase = new FirebaseClient(App.firebaseUrl);
-			var data = (await firebase
+			return (await firebase
 					 .Child("Users")
 					 .OnceAsync<Model.Users>()).Select(item => new Eldadex.Model.Users
 					 {
@@ -59,7 +59,6 @@ namespace Eldadex
 					 })
 					 .Where(i => i.id == App.id)
 					 .ToList();
-			return data;
 		}
 		protected async override void OnAppearing()
         {
