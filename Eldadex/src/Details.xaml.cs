@@ -24,21 +24,21 @@ namespace Eldadex
         {
             base.OnAppearing();
 
-            List<Users> alld;
+            List<Users> users;
             try
             {
-                alld = await getUsers(id);
+                users = await getUsers(id);
             }
             catch (Exception)
             {
                 await DisplayAlert("Alert", "Error Occured", "Ok");
                 return;
             }
-            if(alld.Count()>0)
+            if(users.Count()>0)
             {
-                if (alld[0].profileUrl.Contains("prf"))
+                if (users[0].profileUrl.Contains("prf"))
                 {
-                    if (alld[0].gender == "Male")
+                    if (users[0].gender == "Male")
                     {
                         img1.Source = "mprf.png";
                     }
@@ -49,11 +49,11 @@ namespace Eldadex
                 }
                 else
                 {
-                    img1.Source = alld[0].profileUrl;
+                    img1.Source = users[0].profileUrl;
                 }
 
 
-                txt1.Text = alld[0].fullname;
+                txt1.Text = users[0].fullname;
                 string hg = "";
                 string wg = "";
                 string ph = "";
@@ -70,130 +70,130 @@ namespace Eldadex
                 string mfh = "";
                 string ri = "";
 
-                if (string.IsNullOrEmpty(alld[0].height))
+                if (string.IsNullOrEmpty(users[0].height))
                 {
                     hg = "Not Given";
                 }
                 else
                 {
-                    hg = alld[0].height;
+                    hg = users[0].height;
                 }
-                if (string.IsNullOrEmpty(alld[0].weight))
+                if (string.IsNullOrEmpty(users[0].weight))
                 {
                     wg = "Not Given";
                 }
                 else
                 {
-                    wg = alld[0].weight;
+                    wg = users[0].weight;
                 }
-                if (string.IsNullOrEmpty(alld[0].contact2))
+                if (string.IsNullOrEmpty(users[0].contact2))
                 {
                     ph = "Not Given";
                 }
                 else
                 {
-                    ph = alld[0].contact2;
+                    ph = users[0].contact2;
                 }
-                if (string.IsNullOrEmpty(alld[0].job))
+                if (string.IsNullOrEmpty(users[0].job))
                 {
                     job = "Not Given";
                 }
                 else
                 {
-                    job = alld[0].job;
+                    job = users[0].job;
                 }
-                if (string.IsNullOrEmpty(alld[0].salary))
+                if (string.IsNullOrEmpty(users[0].salary))
                 {
                     salary = "Not Given";
                 }
                 else
                 {
-                    salary = alld[0].salary;
+                    salary = users[0].salary;
                 }
-                if (string.IsNullOrEmpty(alld[0].maritalStatus))
+                if (string.IsNullOrEmpty(users[0].maritalStatus))
                 {
                     ms = "Not Given";
                 }
                 else
                 {
-                    ms = alld[0].maritalStatus;
+                    ms = users[0].maritalStatus;
                 }
 
-                if (string.IsNullOrEmpty(alld[0].qualification))
+                if (string.IsNullOrEmpty(users[0].qualification))
                 {
                     qual = "Not Given";
                 }
                 else
                 {
-                    qual = alld[0].qualification;
+                    qual = users[0].qualification;
                 }
-                if (string.IsNullOrEmpty(alld[0].mailid))
+                if (string.IsNullOrEmpty(users[0].mailid))
                 {
                     mail = "Not Given";
                 }
                 else
                 {
-                    mail = alld[0].mailid;
+                    mail = users[0].mailid;
                 }
-                if (string.IsNullOrEmpty(alld[0].physicalStatus))
+                if (string.IsNullOrEmpty(users[0].physicalStatus))
                 {
                     ps = "Not Given";
                 }
                 else
                 {
-                    ps = alld[0].physicalStatus;
+                    ps = users[0].physicalStatus;
                 }
-                if (string.IsNullOrEmpty(alld[0].language))
+                if (string.IsNullOrEmpty(users[0].language))
                 {
                     lang = "Not Given";
                 }
                 else
                 {
-                    lang = alld[0].language;
+                    lang = users[0].language;
                 }
-                if (string.IsNullOrEmpty(alld[0].createdby))
+                if (string.IsNullOrEmpty(users[0].createdby))
                 {
                     pc = "Not Given";
                 }
                 else
                 {
-                    pc = alld[0].createdby;
+                    pc = users[0].createdby;
                 }
-                if (string.IsNullOrEmpty(alld[0].aboutmyself))
+                if (string.IsNullOrEmpty(users[0].aboutmyself))
                 {
                     myself = "Not Given";
                 }
                 else
                 {
-                    myself = alld[0].aboutmyself;
+                    myself = users[0].aboutmyself;
                 }
-                if (string.IsNullOrEmpty(alld[0].aboutMypartner))
+                if (string.IsNullOrEmpty(users[0].aboutMypartner))
                 {
                     ourpref = "Not Given";
                 }
                 else
                 {
-                    ourpref = alld[0].aboutMypartner;
+                    ourpref = users[0].aboutMypartner;
                 }
-                if (string.IsNullOrEmpty(alld[0].mathFollowed))
+                if (string.IsNullOrEmpty(users[0].mathFollowed))
                 {
                     mfh = "Not Given";
                 }
                 else
                 {
-                    mfh = alld[0].mathFollowed;
+                    mfh = users[0].mathFollowed;
                 }
-                if (string.IsNullOrEmpty(alld[0].relegiousInterest))
+                if (string.IsNullOrEmpty(users[0].relegiousInterest))
                 {
                     ri = "Not Given";
                 }
                 else
                 {
-                    ri = alld[0].relegiousInterest;
+                    ri = users[0].relegiousInterest;
                 }
-                txt2.Text = alld[0].age + " Years,Height: " + hg + " Weight: " + wg;
-                txt3.Text = alld[0].contact1 +" ,Alternate contact: "+ ph;
-                txt4.Text = "community:"+alld[0].future2 + " ,Religious Interest: " + ri + " ,Math'hab Followed: " + mfh;
+                txt2.Text = users[0].age + " Years,Height: " + hg + " Weight: " + wg;
+                txt3.Text = users[0].contact1 +" ,Alternate contact: "+ ph;
+                txt4.Text = "community:"+users[0].future2 + " ,Religious Interest: " + ri + " ,Math'hab Followed: " + mfh;
                 txt5.Text = "Job: " + job + " ,Salary: " + salary;
                 txt6.Text = "Marital Status: " + ms + " ,Qualification: " + qual + " ,Language: " + lang;
                 txt7.Text = mail + " ,Profile Created By: "+pc;
