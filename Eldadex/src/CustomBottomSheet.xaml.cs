@@ -151,13 +151,12 @@ namespace Eldadex
                 }
                 else
                 {
-                    Device.BeginInvokeOnMainThread(() =>
                     {
                         pbar1.IsVisible = true;
                         pbar1.IsRunning = true;
                         txt1r.IsVisible = false;
                         txt1r.Text = "";
-                    });
+                    }
                     List<Users> g = await getUsers();
                     if (g.Count() > 0)
                     {
